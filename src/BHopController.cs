@@ -344,11 +344,9 @@ public class BHopController : Photon.MonoBehaviour
 
 			//Установка показа FPS
 			this.countFPS.SetActive (PlayerPrefs.GetInt ("showFPS") == 1);
-			// Both branches clear playFootsteps, so footstep sounds never play no matter what the
-			// sound setting is.
 			if (PlayerPrefs.GetInt ("enableSound") == 1)
 			{
-				this.playFootsteps = false;
+				this.playFootsteps = true;
 			} 
 			else
 			{

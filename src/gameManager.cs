@@ -85,9 +85,7 @@ public class gameManager : MonoBehaviour {
         view_canvas = GameObject.Find("viewCanvas");
         loading_panel = GameObject.Find("viewCanvas/loading_panel");
 
-        // Throws if chatManager was not found in Start, for example when the enableChat pref is
-        // not 1.
-        loading_panel2 = chatManager.transform.FindChild("loading_panel").gameObject;
+        loading_panel2 = GameObject.Find("CanvasChat").transform.FindChild("loading_panel").gameObject;
         loading_panel2.SetActive(false);
 
         if (Globals.isOffline || Globals.isSpeedrun || Globals.isMP_Shadows || Globals.isMP_SpectatorHost)
