@@ -1,0 +1,51 @@
+using System;
+using System.Collections.Generic;
+using System.IO;
+using System.Linq;
+using UnityEngine;
+using Xunit;
+
+[assembly: CollectionBehavior(DisableTestParallelization = true)]
+
+/// <summary>Each test starts the player afresh: online web, no saved prefs file, a known Play Games user.</summary>
+public abstract class GameTest : IDisposable
+{
+    protected readonly string prefsFile = Path.GetTempFileName();
+
+    protected GameTest()
+    {
+        Web(true);
+        File.Delete(prefsFile);
+        Environment.SetEnvironmentVariable("UNITY_PREFS_FILE", prefsFile);
+        Environment.SetEnvironmentVariable("PLAYGAMES_USER", "tester");
+        Environment.SetEnvironmentVariable("PLAYGAMES_ID", "tester-" + Guid.NewGuid());
+        Globals.nickname = "playa";
+        Globals.noAds = false;
+        Globals.adCount = 0;
+        Globals.inGame = false;
+        UnityEngine.Random.InitState(7);
+    }
+
+    public void Dispose() => File.Delete(prefsFile);
+
+    protected static void Web(bool online) => Environment.SetEnvironmentVariable("UNITY_WEB_FOLDER", online ? Host.WebFolder() : "");
+
+    /// <summary>
+    /// Logged exceptions, less the one the game throws by design-free accident when a map's
+    /// leaderboard is still empty (BHopController.wrupdate reads Scores[0]; see the issue note).
+    /// </summary>
+    protected static List<Exception> Unexpected() => StandIn.exceptions.Where(e => !(e.StackTrace ?? "").Contains("wrupdate")).ToList();
+
+    protected static T Find<T>() where T : UnityEngine.Object => Host.Find<T>();
+    protected static GameObject Go(string path) => GameObject.Find(path);
+
+    /// <summary>Menu, offline mode, the first map played until the local player is wired.</summary>
+    protected static BHopController Level(string map = "Canyon")
+    {
+        Assert.True(Host.ToMenu());
+        Find<modeManager>().setMode_Offline();
+        BHopController p = Host.Play(map);
+        Assert.NotNull(p);
+        return p;
+    }
+}
