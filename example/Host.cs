@@ -25,12 +25,16 @@ public static class Host
 
     public static bool In(string scene) => SceneManager.GetActiveScene().name == scene;
 
-    /// <summary>Boot, sign-in and the menu, until the maps have been checked against the config.</summary>
-    public static bool ToMenu()
+    /// <summary>Boot (then the saved settings a test gives), sign-in and the menu, until the maps have been checked against the config.</summary>
+    public static bool ToMenu(Action settings = null)
     {
         Boot();
-        return StandIn.Until(() => In("menu") && UnityEngine.Object.FindObjectOfType<MapsVersionController>()?.reseted == true, 600);
+        settings?.Invoke();
+        return StandIn.Until(InMenu, 600);
     }
+
+    /// <summary>The menu has started and checked the maps against the config.</summary>
+    public static bool InMenu() => In("menu") && UnityEngine.Object.FindObjectOfType<MapsVersionController>()?.reseted == true;
 
     public static T Find<T>() where T : UnityEngine.Object => UnityEngine.Object.FindObjectOfType<T>();
 

@@ -29,10 +29,9 @@ public static class Program
             var ob = Host.Find<obmanka>();
             Console.WriteLine(done ? "finish: time " + ob.yourtimeUI.text + ", reward " + ob.rewardUI.text + ", best " + ob.besttimeUI.text : "no finish");
             ob.gameExit();
-            StandIn.Until(() => Host.In("menu") && Host.Find<shopManager>() != null, 300);
-            StandIn.Frames(2);
+            StandIn.Until(Host.InMenu, 300);
             Console.WriteLine("back in the menu, points: " + Host.Find<shopManager>().bpoints_text.text);
-            foreach (var e in StandIn.exceptions) Console.WriteLine("logged: " + e);
+            foreach (var e in StandIn.exceptions) Console.WriteLine("engine log: " + e.GetType().Name + " " + e.StackTrace.Split('\n')[0].Trim());
         }
         return 0;
     }

@@ -441,6 +441,12 @@ public static class Scenes
         var cheat = Go("cheat_info", g, false);
         ob.cheatInf.AddListener(() => cheat.SetActive(true));
         gm.startText = ob.startText; gm.deadScreen = ob.deadScreen;
+        foreach (var (n, set) in new (string, Action<Slider>)[] { ("surfcoef", ob.SetSurfcoef), ("gravity", ob.SetGravity), ("sensivity", ob.SetSensivity) })
+        {
+            var sl = Add<Slider>(Go(n + "_slider", g), x => x.maxValue = 50);
+            Label("label", sl.transform);
+            sl.onValueChanged.AddListener(x => set(sl));
+        }
 
         Add<obmanka2>(Go("obmanka2"), o => { o.chMode_btn = Go("chMode_btn2", v); o.raseUIs = RaceTexts(v); o.deactivateobjs = new[] { Go("view_buttons", v) }; });
         Add<MapsUpdater>(Go("MapsUpdater"), m => m.local_loadname = "bhop_" + map);
@@ -458,7 +464,7 @@ public static class Scenes
         var snd = Box("praise", new Vector3(0, 1, 20), new Vector3(100, 2, 1), trigger: true);
         Add<soundTrigger>(snd, s => { s.audio_source = snd.GetComponent<AudioSource>(); s.isImpressive = true; s.audio_Impressive = Asset<AudioClip>("impressive"); });
         Box("surf", new Vector3(-15, 0.5f, 5), new Vector3(6, 1, 6), "SurfPlanka");
-        Box("surf_wall", new Vector3(-21, 6, 5), new Vector3(2, 12, 12), "SurfPlanka");
+        Box("surf_wall", new Vector3(-21, 7, 5), new Vector3(2, 10, 12), "SurfPlanka");
     }
 
     /// <summary>raceUIs: [0] countdown and [1] message, each in a layout variant of a LayoutElement; [2] count; [3] list; [4] hint.</summary>
@@ -477,10 +483,11 @@ public static class Scenes
         {
             p.tag = "Player";
             Add<PhotonView>(p);
-            Add<CharacterController>(p);
-            Add<CapsuleCollider>(p, c => c.enabled = true);
-            Add<Rigidbody>(p, r => { r.isKinematic = true; r.useGravity = false; });
+            var cc = Add<CharacterController>(p);
+            Add<CapsuleCollider>(p);
+            var rb = Add<Rigidbody>(p, r => { r.isKinematic = true; r.useGravity = false; });
             var b = Add<BHopController>(p);
+            b.player = cc; b.player2 = rb;
             b.RPC_Handler = Add<RPCHandler>(p, r => { r.playersList = new string[0]; r.playersViews = new PhotonView[0]; });
             b.admob_manager = Add<AdMobManager>(p);
             b.audio_source = Add<AudioSource>(p);

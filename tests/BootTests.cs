@@ -133,7 +133,7 @@ public class BootTests : GameTest
         Assert.NotNull(Go("Dust(Clone)"));
 
         Find<obmanka>().gameExit();
-        Assert.True(StandIn.Until(() => Host.In("menu") && Find<MapsVersionController>().reseted, 300));
+        Assert.True(StandIn.Until(Host.InMenu, 300));
         mvc = Find<MapsVersionController>();
         Assert.True(mvc.IsMapUpToDate("Dust"));
         Assert.False(mvc.IsMapUpToDate("Canyon"));

@@ -40,9 +40,9 @@ public abstract class GameTest : IDisposable
     protected static GameObject Go(string path) => GameObject.Find(path);
 
     /// <summary>Menu, offline mode, the first map played until the local player is wired.</summary>
-    protected static BHopController Level(string map = "Canyon")
+    protected static BHopController Level(System.Action settings = null, string map = "Canyon")
     {
-        Assert.True(Host.ToMenu());
+        Assert.True(Host.ToMenu(settings));
         Find<modeManager>().setMode_Offline();
         BHopController p = Host.Play(map);
         Assert.NotNull(p);

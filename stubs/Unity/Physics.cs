@@ -97,8 +97,11 @@ namespace UnityEngine
 
     public class Rigidbody : Component
     {
+        bool kinematic;
         public Vector3 velocity;
-        public bool isKinematic, useGravity = true, freezeRotation;
+        public bool useGravity = true, freezeRotation;
+        /// <summary>A body that turns kinematic leaves its contacts.</summary>
+        public bool isKinematic { get => kinematic; set { kinematic = value; if (value) touching.Clear(); } }
         public float mass = 1;
         internal HashSet<Collider> touching = new HashSet<Collider>(), inside = new HashSet<Collider>();
     }
@@ -146,14 +149,15 @@ namespace UnityEngine
                 rb.transform.position = pos;
                 Vector3 e = new Vector3(0.05f, 0.05f, 0.05f);
                 var now = new HashSet<Collider>(others.Where(c => c.Solid && Collider.Overlap(pos + off - me.Half - e, pos + off + me.Half + e, c.Min, c.Max, 0)));
+                var before = new HashSet<Collider>(rb.touching);
+                rb.touching = now;
                 foreach (Collider c in now)
                 {
                     var col = new Collision { collider = c, contacts = new[] { new ContactPoint { point = c.Closest(pos + off) } } };
-                    StandIn.Send(rb.gameObject, rb.touching.Contains(c) ? "OnCollisionStay" : "OnCollisionEnter", col, false);
+                    StandIn.Send(rb.gameObject, before.Contains(c) ? "OnCollisionStay" : "OnCollisionEnter", col, false);
                 }
-                foreach (Collider c in rb.touching.Where(c => !now.Contains(c)).ToList())
+                foreach (Collider c in before.Where(c => !now.Contains(c)))
                     StandIn.Send(rb.gameObject, "OnCollisionExit", new Collision { collider = c, contacts = new[] { new ContactPoint { point = c.Closest(pos + off) } } }, false);
-                rb.touching = now;
                 Triggers(me, others, rb.inside);
             }
         }
