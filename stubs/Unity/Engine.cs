@@ -346,7 +346,7 @@ namespace UnityEngine
                 case null: return null;
                 case Object o: return map.TryGetValue(o, out Object c) ? c : o;
                 case string _: return v;
-                case UnityEventBase ev: return ev.Copy();
+                case UnityEventBase ev: return ev.Copy(map);
                 case Array a:
                     Array na = Array.CreateInstance(a.GetType().GetElementType(), a.Length);
                     for (int i = 0; i < a.Length; i++) na.SetValue(CloneValue(a.GetValue(i), map), i);

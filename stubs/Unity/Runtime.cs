@@ -209,7 +209,13 @@ namespace UnityEngine.Events
     public abstract class UnityEventBase
     {
         protected List<Delegate> calls = new List<Delegate>();
-        internal UnityEventBase Copy() { var c = (UnityEventBase)MemberwiseClone(); c.calls = new List<Delegate>(calls); return c; }
+        /// <summary>A copied event calls the copies of the objects inside the copied hierarchy, as Unity's persistent calls do.</summary>
+        internal UnityEventBase Copy(Dictionary<Object, Object> map)
+        {
+            var c = (UnityEventBase)MemberwiseClone();
+            c.calls = calls.Select(d => d.Target is Object o && map.TryGetValue(o, out Object n) ? Delegate.CreateDelegate(d.GetType(), n, d.Method) : d).ToList();
+            return c;
+        }
         protected void Fire(params object[] args)
         {
             foreach (Delegate d in calls.ToList())
