@@ -84,7 +84,7 @@ namespace UnityEngine
             if (quit) return;
             frameCount++;
             Time.Advance(1f / 60f);
-            while (mainThread.TryDequeue(out Action a)) Guard(a);
+            for (int n = mainThread.Count; n > 0 && mainThread.TryDequeue(out Action a); n--) Guard(a);
             tick?.Invoke();
             for (bool again = true; again;)
             {
