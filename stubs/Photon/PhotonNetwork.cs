@@ -141,7 +141,7 @@ public static class PhotonNetwork
     static PhotonNetwork() { StandIn.OnReset(Reset); }
     static void Reset()
     {
-        lastViewId = 0; lastPlayerId = 1; _offline = false; connected = insideLobby = false; room = null;
+        lastViewId = 0; lastPlayerId = 1; _offline = false; connected = insideLobby = false; room = joining = null;
         player = new PhotonPlayer(true, 1, ""); PrefabCache.Clear(); cloud.Clear(); remoteRpcs.Clear(); unreachable = false;
     }
 
@@ -184,9 +184,11 @@ public static class PhotonNetwork
 
     public static RoomInfo[] GetRoomList() => cloud.Where(r => r.IsVisible).Cast<RoomInfo>().ToArray();
 
+    static Room joining;
+
     static bool Ready(string call)
     {
-        if (_offline || connected) return true;
+        if ((_offline || connected) && room == null && joining == null) return true;
         Debug.LogError(call + " failed. Client is not on Master Server or not yet ready to call operations.");
         return false;
     }
@@ -220,18 +222,20 @@ public static class PhotonNetwork
         return true;
     }
 
+    /// <summary>The room is entered when the server's answer arrives, with the callbacks.</summary>
     static void Enter(Room r, bool created)
     {
-        if (room != null) LeaveRoomNow();
-        room = r;
+        joining = r;
         insideLobby = false;
-        r.players.Add(player);
         Later(() =>
         {
-            if (room != r) return;
+            if (joining != r) return;
+            joining = null;
+            room = r;
+            r.players.Add(player);
             if (created) StandIn.Broadcast("OnCreatedRoom");
             StandIn.Broadcast("OnJoinedRoom");
-            if (!created && r.CustomProperties.Count > 0) StandIn.Broadcast("OnPhotonCustomRoomPropertiesChanged", r.CustomProperties);
+            if (!_offline && r.CustomProperties.Count > 0) StandIn.Broadcast("OnPhotonCustomRoomPropertiesChanged", r.CustomProperties);
         });
     }
 

@@ -84,14 +84,14 @@ namespace UnityEngine
             if (quit) return;
             frameCount++;
             Time.Advance(1f / 60f);
-            for (int n = mainThread.Count; n > 0 && mainThread.TryDequeue(out Action a); n--) Guard(a);
-            tick?.Invoke();
             for (bool again = true; again;)
             {
                 again = false;
                 foreach (MonoBehaviour m in Behaviours())
                     if (!m.started && Runs(m)) { m.started = true; again = true; Call(m, "Start"); }
             }
+            for (int n = mainThread.Count; n > 0 && mainThread.TryDequeue(out Action a); n--) Guard(a);
+            tick?.Invoke();
             fixedAccum += Time.unscaledDeltaTime * Time.timeScale;
             while (fixedAccum >= Time.fixedDeltaTime)
             {

@@ -1,0 +1,228 @@
+using System.Linq;
+using ExitGames.Client.Photon;
+using UnityEngine;
+using UnityEngine.UI;
+using Xunit;
+
+public class MultiplayerTests : GameTest
+{
+    static Text Label(string path) => GameObject.Find(path).GetComponent<Text>();
+    static Hashtable Map(string map) => new Hashtable { { "map", map }, { "val", PhotonNetwork.time.ToString() } };
+
+    /// <summary>The menu, connected to the lobby.</summary>
+    static multiplayerManager Lobby(System.Action settings = null)
+    {
+        Assert.True(Host.ToMenu(settings));
+        var mp = Find<multiplayerManager>();
+        mp.multiplayerEnter();
+        Assert.True(StandIn.Until(() => PhotonNetwork.insideLobby && Host.InMenu(), 300));
+        return mp;
+    }
+
+    [Fact]
+    public void J14_lobby_counts_sorts_lists_and_filters_race_rooms()
+    {
+        Assert.True(Host.ToMenu());
+        PhotonNetwork.AddRoom("Dust_speed", Map("Dust"), "a", "b", "c");
+        PhotonNetwork.AddRoom("Arena_speed", Map("Arena"), "d");
+        PhotonNetwork.AddRoom("gorace_bad guys", Map("Arena:Fun run"), "e");
+        PhotonNetwork.AddRoom("gorace_locked", Map("Dust:Secretprivate:1234"), "f", "g");
+        var mp = Find<multiplayerManager>();
+        mp.multiplayerEnter();
+        Assert.True(StandIn.Until(() => PhotonNetwork.insideLobby && Host.InMenu(), 300));
+        Assert.Equal(new[] { "Dust", "Arena", "Canyon" }, Enumerable.Range(0, 3).Select(i => GameObject.Find("mp_maps").transform.GetChild(i).name));
+        Assert.Equal("3", Label("mp_maps/Dust/multiplayer_count").text);
+
+        mp.multiplayerRefresh();
+        Assert.Equal(4, GameObject.Find("room_list").transform.childCount);
+        var slot = GameObject.Find("room_list/Dust_speed").transform;
+        Assert.Equal(("3/100", "icon_Dust"), (slot.Find("room_play").GetComponent<Text>().text, slot.Find("Image").GetComponent<Image>().sprite.name));
+        slot.GetComponent<spectatorConnect>().setTargetConnect();
+        Assert.Equal(("Dust_speed", "Dust"), (Globals.MP_SpectatorViewRoom, Globals.MP_SpectatorViewMap));
+
+        var race = GameObject.Find("race_panel").transform;
+        var open = race.GetChild(1).GetComponent<raceblock>();
+        Assert.Equal(("*** guys", "Fun run", "Players: 1"), (open.room_nameshown.text, open.roommapshown.text, open.player_count.text));
+        Assert.True(open.notloaded.activeSelf);
+        Assert.Equal(2, race.childCount);
+        mp.race_privatective(true);
+        var locked = race.GetChild(1).GetComponent<raceblock>();
+        Assert.Equal(("locked", "Secret", "1234"), (locked.room_nameshown.text, locked.roommapshown.text, locked.password.GetComponentInChildren<Text>().text));
+        mp.race_createactive(true);
+        Assert.False(race.GetChild(1).gameObject.activeSelf);
+        Assert.False(GameObject.Find("race_notrooms"));
+        mp.race_createactive(false);
+
+        mp.race_joinwin.SetActive(true);
+        mp.race_joinwinname.text = "locked";
+        mp.race_privatective(true);
+        Assert.True(mp.race_joinwin.activeSelf);
+        PhotonNetwork.cloud.RemoveAll(r => r.Name == "gorace_locked");
+        mp.race_privatective(true);
+        Assert.False(mp.race_joinwin.activeSelf);
+        Assert.True(GameObject.Find("race_notrooms"));
+
+        mp.multiplayerExit();
+        StandIn.Frame();
+        Assert.False(PhotonNetwork.connected);
+        Assert.Empty(Unexpected());
+    }
+
+    [Fact]
+    public void J14_connect_is_refused_offline_unsigned_or_unreachable()
+    {
+        Web(false);
+        Assert.True(Host.ToMenu());
+        Find<multiplayerManager>().multiplayerEnter();
+        Assert.True(GameObject.Find("error_nointernet"));
+        Web(true);
+        Assert.True(Host.ToMenu(() => PlayerPrefs.SetInt("useGPGS", 0)));
+        Find<multiplayerManager>().multiplayerEnter();
+        Assert.True(GameObject.Find("error_notsignedin"));
+        Assert.False(PhotonNetwork.connected);
+        Assert.True(Host.ToMenu(() => PlayerPrefs.SetInt("useGPGS", 1)));
+        PhotonNetwork.unreachable = true;
+        Find<multiplayerManager>().multiplayerEnter();
+        StandIn.Frame();
+        Assert.True(GameObject.Find("error_nointernet"));
+    }
+
+    [Fact]
+    public void J15_viewer_spawns_targets_the_host_and_follows_it()
+    {
+        var mp = Lobby();
+        Find<modeManager>().setMode_MP_Spectator();
+        Globals.isMP_SpectatorHost = false;
+        Globals.isMP_SpectatorView = true;
+        PhotonNetwork.AddRoom("Canyon", Map("Canyon"), "host1");
+        Find<menuManager>().playMap("Canyon");
+        Assert.True(StandIn.Until(() => Host.In("Canyon") && PhotonNetwork.room != null, 300));
+        var host = PhotonNetwork.playerList.Single(p => p.NickName == "host1");
+        var hostObj = PhotonNetwork.InstantiateRemote(host, "FPSControllerBhop", new Vector3(0, 1, 5), Quaternion.identity);
+        Assert.True(StandIn.Until(() => GameObject.Find("spectator_local"), 120));
+        StandIn.Frames(2);
+        var sp = GameObject.Find("spectator_local").GetComponent<BHopSpectator>();
+        Assert.Equal(hostObj.transform, sp.target);
+        Assert.Contains(PhotonNetwork.remoteRpcs, r => r.method == "RPC_Connect" && r.target == host.ToString() && (int)r.args[1] == sp.photonView.viewID);
+        Assert.True(GameObject.Find("viewCanvas"));
+        Assert.False(GameObject.Find("gameCanvas"));
+
+        sp.photonView.Run("RPC_SyncSpeed", 12.5f);
+        Assert.StartsWith("Speed: 12.50", Label("viewCanvas/SpeedText").text);
+        sp.photonView.Run("RPC_TimeStart", 3f);
+        StandIn.Seconds(1);
+        Assert.Equal(4, float.Parse(Label("viewCanvas/SecondsText").text.TrimEnd('s', ' ')), 0);
+        sp.photonView.Run("RPC_PListSync", 2, new[] { "me", "other" });
+        Assert.Equal("me\nother\n", Label("viewCanvas/hostVList").text);
+
+        Vector3 cam = sp.sp_Camera.transform.position;
+        StandIn.Seconds(1.2f);
+        Assert.True(Vector3.Distance(sp.sp_Camera.transform.position, hostObj.transform.position) < Vector3.Distance(cam, hostObj.transform.position));
+        Find<obmanka2>().changeView();
+        StandIn.Frame();
+        Assert.True(hostObj.transform.Find("FirstPersonCharacter").gameObject.activeSelf);
+        Assert.False(hostObj.transform.Find("body").gameObject.activeSelf);
+        Assert.Equal(hostObj.transform.Find("FirstPersonCharacter").position, sp.sp_Camera.transform.position);
+
+        Find<obmanka2>().changeMode();
+        Assert.True(StandIn.Until(() => GameObject.Find("playa_local"), 300));
+        Assert.Equal("Canyon", PhotonNetwork.room.Name);
+        Assert.Equal(2, PhotonNetwork.room.PlayerCount);
+        Assert.True(Globals.isMP_SpectatorHost);
+        Assert.Empty(Unexpected());
+    }
+
+    [Fact]
+    public void J15_host_counts_its_viewers_and_syncs_them()
+    {
+        Lobby();
+        Find<modeManager>().setMode_MP_Spectator();
+        var me = Host.Play("Canyon");
+        Assert.NotNull(me);
+        var viewer = PhotonNetwork.AddRemotePlayer("watcher");
+        var spectator = PhotonNetwork.InstantiateRemote(viewer, "FPSControllerSpectator", Vector3.zero, Quaternion.identity);
+        StandIn.Frame();
+        me.photonView.Run("RPC_Connect", "watcher", spectator.GetComponent<PhotonView>().viewID);
+        Assert.Equal("Spectators: 1", Label("gameCanvas/hostViewers").text);
+        Assert.Equal("watcher\n", Label("gameCanvas/hostVList").text);
+        Assert.Contains(PhotonNetwork.remoteRpcs, r => r.method == "RPC_PListSync" && r.target == viewer.ToString());
+        Host.Touch();
+        StandIn.Frames(5);
+        Assert.Contains(PhotonNetwork.remoteRpcs, r => r.method == "RPC_SyncSpeed" && r.target == viewer.ToString());
+
+        PhotonNetwork.RemoveRemotePlayer(viewer);
+        StandIn.Frame();
+        Assert.Equal("Spectators: 0", Label("gameCanvas/hostViewers").text);
+
+        Find<obmanka>().changeMode();
+        Assert.True(StandIn.Until(() => GameObject.Find("spectator_local"), 300));
+        Assert.True(Globals.isMP_SpectatorView);
+    }
+
+    [Fact]
+    public void J16_race_counts_down_waits_for_two_and_the_finisher_wins()
+    {
+        Lobby();
+        Find<modeManager>().setMode_MP_RaceBhop();
+        Globals.raceRoomName = "gorace_fun";
+        Globals.raceMap = "Fun";
+        Globals.racePass = "";
+        var me = Host.Play("Canyon");
+        Assert.NotNull(me);
+        Assert.Equal("Canyon:Fun", PhotonNetwork.room.CustomProperties["map"]);
+        var rc = Find<raceController>();
+        Host.Touch();
+        Assert.Equal("Race starts in: 30", rc.raceUIs[0].text);
+        me.transform.position = new Vector3(0, 1, 57);
+        Assert.True(StandIn.Until(() => rc.raceUIs[1].text == "Wait for start!", 120));
+        StandIn.Seconds(31);
+        Assert.True(rc.racebegan);
+        Assert.StartsWith("Race starts in: 2", rc.raceUIs[0].text);
+
+        var rival = PhotonNetwork.AddRemotePlayer("rival");
+        PhotonNetwork.InstantiateRemote(rival, "FPSControllerBhop", new Vector3(5, 1, 0), Quaternion.identity);
+        StandIn.Seconds(2);
+        Assert.Equal("Players: 2", rc.raceUIs[2].text);
+        Assert.Equal("tester (you)\nrival\n", rc.raceUIs[3].text);
+        Assert.True(StandIn.Until(() => !rc.racebegan, 2000));
+        Assert.Equal(1, Time.timeScale);
+
+        me.transform.position = new Vector3(0, 1, 57);
+        Assert.True(StandIn.Until(() => rc.raceUIs[1].text == "Unreal time, try again!", 120));
+        StandIn.Seconds(3);
+        Assert.True(Host.Strafe(() => rc.raceUIs[1].text.StartsWith("You win")));
+        Assert.EndsWith("You earned: 20 BP", rc.raceUIs[1].text);
+        Assert.Equal(20, (int)Globals.points);
+        Assert.True(rc.racebegan);
+
+        Assert.True(StandIn.Until(() => !rc.racebegan, 2000));
+        PhotonNetwork.room.SetCustomProperties(Map("Canyon:Fun"));
+        rc.photonView.Run("RaceFinish", "rival", "9.5 s");
+        StandIn.Seconds(0.2f);
+        Assert.Equal("rival wins!!!\nTime: 9.5 s", rc.raceUIs[1].text);
+        Assert.True(rc.racebegan);
+    }
+
+    [Fact]
+    public void J25_photon_test_scenes()
+    {
+        Host.Boot();
+        PhotonNetwork.AddRoom("bhop_open", Map("Canyon"), "x", "y");
+        StandIn.LoadScene("checkccus");
+        StandIn.Frames(2);
+        Assert.Equal(new[] { "3", "2", "1" }, StandIn.log.SkipWhile(l => l != "3").Take(3));
+        Assert.Contains("bhop_open - 2", StandIn.log);
+
+        StandIn.LoadScene("photontest");
+        StandIn.Frames(3);
+        Assert.Equal("bhop_open", PhotonNetwork.room.Name);
+        Assert.Contains("Joined Room", StandIn.log);
+
+        PhotonNetwork.LeaveRoom();
+        PhotonNetwork.cloud.Single().IsOpen = false;
+        StandIn.LoadScene("photontest");
+        StandIn.Frames(3);
+        Assert.StartsWith("bhop_vallanex_", PhotonNetwork.room.Name);
+        Assert.Equal(32, PhotonNetwork.room.MaxPlayers);
+    }
+}
