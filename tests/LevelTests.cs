@@ -50,11 +50,12 @@ public class LevelTests : GameTest
     [Fact]
     public void J11_controls_turn_build_speed_jump_and_reset_a_speed_hack()
     {
-        BHopController p = Level(() => PlayerPrefs.SetInt("enableSpeed", 1));
+        BHopController p = Level(() => { PlayerPrefs.SetInt("enableSpeed", 1); PlayerPrefs.SetInt("enableSound", 1); });
         Host.Touch();
         float top = 0;
         for (int i = 0; i < 60; i++) { StandIn.Frame(); top = System.Math.Max(top, p.transform.position.y); }
         Assert.InRange(top, 1.5f, 2.5f);
+        Assert.Contains(p.footsteps_def, p.audio_source.played);
         Assert.StartsWith("Speed: 4.00", Label("gameCanvas/SpeedText").text);
         float yaw = p.transform.eulerAngles.y;
         Input.Press(KeyCode.A);

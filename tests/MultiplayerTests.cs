@@ -170,6 +170,7 @@ public class MultiplayerTests : GameTest
         var me = Host.Play("Canyon");
         Assert.NotNull(me);
         Assert.Equal("Canyon:Fun", PhotonNetwork.room.CustomProperties["map"]);
+        Assert.Equal(("CHAT_APP_ID_RACE", "gorace_fun"), (Find<ChatNewGui>().chatClient.AppId, Find<ChatNewGui>().chatClient.PublicChannels.Single()));
         var rc = Find<raceController>();
         Host.Touch();
         Assert.Equal("Race starts in: 30", rc.raceUIs[0].text);

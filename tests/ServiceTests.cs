@@ -193,6 +193,13 @@ public class ServiceTests : GameTest
         StandIn.Frame();
         Assert.Equal(100, grid.cellSize.x, 2);
         Assert.Equal(50, grid.spacing.x, 2);
+        ui.ResizeGrids[0].AutoSpacing = UIUpgrader.autosp.auto;
+        StandIn.Frame();
+        Assert.Equal(280 / 3f, grid.cellSize.x, 2);
+        Assert.Equal(60, grid.spacing.x, 2);
+        ui.ResizeGrids[0].AutoSpacing = UIUpgrader.autosp.vertical;
+        StandIn.Frame();
+        Assert.Equal(380 / 3f, grid.cellSize.x, 2);
 
         Find<EveneSender>().UpdateEv();
         var shop = (RectTransform)GameObject.Find("menuCanvas").transform.Find("shop_screen");
