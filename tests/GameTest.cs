@@ -38,6 +38,7 @@ public abstract class GameTest : IDisposable
 
     protected static T Find<T>() where T : UnityEngine.Object => Host.Find<T>();
     protected static GameObject Go(string path) => GameObject.Find(path);
+    protected static UnityEngine.UI.Text Label(string path) => GameObject.Find(path).GetComponent<UnityEngine.UI.Text>();
 
     /// <summary>Menu, offline mode, the first map played until the local player is wired.</summary>
     protected static BHopController Level(System.Action settings = null, string map = "Canyon")

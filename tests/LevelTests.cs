@@ -7,8 +7,6 @@ using Xunit;
 
 public class LevelTests : GameTest
 {
-    static Text Label(string path) => GameObject.Find(path).GetComponent<Text>();
-
     /// <summary>Faces the player along the direction (degrees of yaw) from a spot, and lets it run.</summary>
     static void Put(BHopController p, float x, float z, float yaw)
     {

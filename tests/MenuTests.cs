@@ -7,8 +7,6 @@ using Xunit;
 
 public class MenuTests : GameTest
 {
-    static Text Label(string path) => GameObject.Find(path).GetComponent<Text>();
-
     [Fact]
     public void J2_new_install_progress_and_rank()
     {

@@ -6,7 +6,6 @@ using Xunit;
 
 public class MultiplayerTests : GameTest
 {
-    static Text Label(string path) => GameObject.Find(path).GetComponent<Text>();
     static Hashtable Map(string map) => new Hashtable { { "map", map }, { "val", PhotonNetwork.time.ToString() } };
 
     /// <summary>The menu, connected to the lobby.</summary>

@@ -7,8 +7,6 @@ using Xunit;
 
 public class ServiceTests : GameTest
 {
-    static Text Label(string path) => GameObject.Find(path).GetComponent<Text>();
-
     [Fact]
     public void J18_cloud_save_then_load_restores_the_keys()
     {
