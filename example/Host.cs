@@ -41,7 +41,7 @@ public static class Host
     /// <summary>Plays a map from the menu until its level has wired the local player.</summary>
     public static BHopController Play(string map)
     {
-        Find<menuManager>().playMap(map);
+        GameObject.Find("sp_maps/" + map).GetComponent<UnityEngine.UI.Button>().onClick.Invoke();
         StandIn.Until(() => In(map) && GameObject.Find("playa_local") != null && Find<obmanka>().bhop_controller != null, 600);
         StandIn.Frames(2);
         return GameObject.Find("playa_local")?.GetComponent<BHopController>();

@@ -162,7 +162,7 @@ public static class Scenes
 
         var search = Add<mapsearchHandler>(Go("mapsearchHandler"));
         Transform spList = Go("sp_maps", c).transform;
-        var families = new[] { Maps.Select(m => MapEntry(m, spList, false)).ToArray(), mm.mp_mapsobjs,
+        var families = new[] { Maps.Select(m => { var e = MapEntry(m, spList, false); Add<Button>(e).onClick.AddListener(() => mm.playMap(m)); return e; }).ToArray(), mm.mp_mapsobjs,
             Maps.Select(m => MapEntry(m, Go("race_maps", c).transform, false)).ToArray(), Maps.Select(m => MapEntry(m, Go("view_maps", c).transform, false)).ToArray() };
         search.maps_panel = families[0];
 

@@ -124,7 +124,7 @@ public class BootTests : GameTest
         Assert.Equal("0~0~0", PlayerPrefs.GetString("CurMapVersions"));
 
         Find<modeManager>().setMode_Offline();
-        Find<menuManager>().playMap("Dust");
+        Go("sp_maps/Dust").GetComponent<UnityEngine.UI.Button>().onClick.Invoke();
         StandIn.Frames(3);
         Assert.InRange(float.Parse(Go("LoadProgUI").GetComponent<UnityEngine.UI.Text>().text.TrimEnd('%')), 1, 99);
         Assert.True(StandIn.Until(() => Host.In("Dust"), 300));

@@ -127,12 +127,12 @@ namespace UnityEngine
             int index = scenes.FindIndex(s => s.name == name);
             if (index < 0) { Debug.LogError("Scene '" + name + "' couldn't be loaded because it has not been added to the build settings"); return; }
             Scene old = active;
-            active = new Scene { name = name, buildIndex = index };
-            SceneManager.FireChanged(old, active);
             foreach (GameObject g in all.Where(g => g.transform.parent == null && !g.keep && !g.asset).ToList()) DestroyNow(g);
+            active = new Scene { name = name, buildIndex = index };
             building++;
             try { scenes[index].build(); } catch (Exception e) { Debug.LogException(e); } finally { building--; }
             WakeAll();
+            SceneManager.FireChanged(old, active);
         }
 
         static void WakeAll()
