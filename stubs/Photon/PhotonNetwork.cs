@@ -27,10 +27,10 @@ namespace Photon
 [AttributeUsage(AttributeTargets.Method)]
 public sealed class PunRPC : Attribute { }
 
-public enum PhotonTargets { All, Others, MasterClient, AllBuffered, OthersBuffered, AllViaServer, AllBufferedViaServer }
-public enum DisconnectCause { DisconnectByServer, ExceptionOnConnect, Exception, DisconnectByClientTimeout, InternalReceiveException, DisconnectByServerTimeout, MaxCcuReached }
+public enum PhotonTargets { All, Others }
+public enum DisconnectCause { DisconnectByServer, ExceptionOnConnect }
 
-public class TypedLobby { public string Name = ""; }
+public class TypedLobby { }
 
 public class RoomOptions
 {
@@ -93,10 +93,8 @@ public class PhotonView : Photon.MonoBehaviour
 
     public void RPC(string method, PhotonTargets target, params object[] args)
     {
-        bool local = target == PhotonTargets.All || target == PhotonTargets.AllBuffered || target == PhotonTargets.AllViaServer
-            || target == PhotonTargets.AllBufferedViaServer || target == PhotonTargets.MasterClient;
-        if (!local) PhotonNetwork.remoteRpcs.Add((this, method, target.ToString(), args));
-        if (local) Run(method, args);
+        if (target == PhotonTargets.All) Run(method, args);
+        else PhotonNetwork.remoteRpcs.Add((this, method, target.ToString(), args));
     }
     public void RPC(string method, PhotonPlayer player, params object[] args)
     {

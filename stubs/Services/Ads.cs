@@ -15,9 +15,8 @@ namespace GoogleMobileAds.Api
         /// <summary>Host: how many interstitials were shown.</summary>
         public static int shown;
         bool loaded;
-        public string adUnitId { get; }
         static InterstitialAd() { UnityEngine.StandIn.OnReset(() => shown = 0); }
-        public InterstitialAd(string adUnitId) { this.adUnitId = adUnitId; }
+        public InterstitialAd(string adUnitId) { }
         public void LoadAd(AdRequest request) => loaded = request != null;
         public bool IsLoaded() => loaded;
         public void Show() { if (!loaded) return; shown++; loaded = false; }

@@ -301,7 +301,7 @@ namespace UnityEngine
         static GameObject CopyObjects(GameObject src, Dictionary<Object, Object> map)
         {
             building++;
-            var g = new GameObject(src.name) { active = src.active, tag = src.tag, layer = src.layer };
+            var g = new GameObject(src.name) { active = src.active, tag = src.tag };
             building--;
             map[src] = g; map[src.transform] = g.transform;
             foreach (Component c in src.components.Skip(1))

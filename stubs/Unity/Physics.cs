@@ -102,7 +102,6 @@ namespace UnityEngine
         public bool useGravity = true, freezeRotation;
         /// <summary>A body that turns kinematic leaves its contacts.</summary>
         public bool isKinematic { get => kinematic; set { kinematic = value; if (value) touching.Clear(); } }
-        public float mass = 1;
         internal HashSet<Collider> touching = new HashSet<Collider>(), inside = new HashSet<Collider>();
     }
 
@@ -203,7 +202,7 @@ namespace UnityEngine
     }
 
     public class Collider2D : Behaviour { }
-    public class BoxCollider2D : Collider2D { public Vector2 size = Vector2.one; }
+    public class BoxCollider2D : Collider2D { public Vector2 size = new Vector2(1, 1); }
     public struct RaycastHit2D { public Collider2D collider; public Transform transform => collider?.transform; }
 
     public static class Physics2D

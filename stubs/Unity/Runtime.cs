@@ -19,7 +19,6 @@ namespace UnityEngine
         public static float unscaledDeltaTime { get; private set; }
         public static float realtimeSinceStartup => unscaledTime;
         public static float deltaTime => inFixed ? fixedDeltaTime : frameDelta;
-        public static int frameCount => StandIn.frameCount;
         internal static void Advance(float dt) { unscaledDeltaTime = dt; unscaledTime += dt; frameDelta = dt * timeScale; time += frameDelta; }
         internal static void Reset() { timeScale = 1; fixedDeltaTime = 0.02f; time = unscaledTime = unscaledDeltaTime = frameDelta = 0; inFixed = false; }
     }
@@ -129,7 +128,6 @@ namespace UnityEngine
     // ---- assets ----
     public class Sprite : Object { }
     public class Texture : Object { }
-    public class Texture2D : Texture { }
     public class RenderTexture : Texture { }
     public class AudioClip : Object { }
     public class RuntimeAnimatorController : Object { }

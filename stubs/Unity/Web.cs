@@ -148,7 +148,6 @@ namespace UnityEngine.Networking
             Web.Later(2, p => { }, () => Answer(status, body, op));
             return op;
         }
-        public UnityWebRequestAsyncOperation SendWebRequest() => Send();
         internal void Answer(int status, string body, AsyncOperation op)
         {
             if (status == 0) isNetworkError = true;
