@@ -181,9 +181,10 @@ public class MultiplayerTests : GameTest
 
         var rival = PhotonNetwork.AddRemotePlayer("rival");
         PhotonNetwork.InstantiateRemote(rival, "FPSControllerBhop", new Vector3(5, 1, 0), Quaternion.identity);
+        PhotonNetwork.InstantiateRemote(PhotonNetwork.AddRemotePlayer("watcher"), "FPSControllerSpectator", Vector3.zero, Quaternion.identity);
         StandIn.Seconds(2);
-        Assert.Equal("Players: 2", rc.raceUIs[2].text);
-        Assert.Equal("tester (you)\nrival\n", rc.raceUIs[3].text);
+        Assert.Equal("Players: 3", rc.raceUIs[2].text);
+        Assert.Equal("tester (you)\nrival\nwatcher (spectator)\n", rc.raceUIs[3].text);
         Assert.True(StandIn.Until(() => !rc.racebegan, 2000));
         Assert.Equal(1, Time.timeScale);
 

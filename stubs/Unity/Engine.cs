@@ -32,8 +32,6 @@ namespace UnityEngine
         public static readonly List<Exception> exceptions = new List<Exception>();
         /// <summary>Set by Application.Quit: no further frame runs.</summary>
         public static bool quit;
-        /// <summary>Echo the engine's log to the console.</summary>
-        public static bool echo;
 
         /// <summary>Forgets every object, scene, setting and service state, as a fresh start of the player.</summary>
         public static void Reset()

@@ -80,7 +80,6 @@ namespace UnityEngine
         {
             string line = kind + m;
             lock (StandIn.log) StandIn.log.Add(line);
-            if (StandIn.echo) Console.WriteLine(line);
         }
         public static void Log(object m) => Write("", m);
         public static void LogWarning(object m) => Write("warning: ", m);
