@@ -31,7 +31,7 @@ public abstract class GameTest : IDisposable
     protected static void Web(bool online) => Environment.SetEnvironmentVariable("UNITY_WEB_FOLDER", online ? Host.WebFolder() : "");
 
     /// <summary>
-    /// Logged exceptions, less the one the game throws by design-free accident when a map's
+    /// Logged exceptions, less the one the game throws when a map's
     /// leaderboard is still empty (BHopController.wrupdate reads Scores[0]; see the issue note).
     /// </summary>
     protected static List<Exception> Unexpected() => StandIn.exceptions.Where(e => !(e.StackTrace ?? "").Contains("wrupdate")).ToList();
