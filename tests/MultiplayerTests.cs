@@ -9,13 +9,11 @@ public class MultiplayerTests : GameTest
     static Hashtable Map(string map) => new Hashtable { { "map", map }, { "val", PhotonNetwork.time.ToString() } };
 
     /// <summary>The menu, connected to the lobby.</summary>
-    static multiplayerManager Lobby(System.Action settings = null)
+    static void Lobby()
     {
-        Assert.True(Host.ToMenu(settings));
-        var mp = Find<multiplayerManager>();
-        mp.multiplayerEnter();
+        Assert.True(Host.ToMenu());
+        Find<multiplayerManager>().multiplayerEnter();
         Assert.True(StandIn.Until(() => PhotonNetwork.insideLobby && Host.InMenu(), 300));
-        return mp;
     }
 
     [Fact]
@@ -89,7 +87,7 @@ public class MultiplayerTests : GameTest
     [Fact]
     public void J15_viewer_spawns_targets_the_host_and_follows_it()
     {
-        var mp = Lobby();
+        Lobby();
         Find<modeManager>().setMode_MP_Spectator();
         Globals.isMP_SpectatorHost = false;
         Globals.isMP_SpectatorView = true;

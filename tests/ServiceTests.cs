@@ -229,7 +229,6 @@ public class ServiceTests : GameTest
         ui.ToggleGroupUpdate(0);
         Assert.Equal(255f, ui.TogGroups[0].graffics[0].color.a);
 
-        var target = (RectTransform)GameObject.Find("coin").transform;
         ui.SetSliderDir(5);
         ui.SliderUp(shop);
         StandIn.Frames(4);

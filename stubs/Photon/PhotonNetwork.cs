@@ -266,7 +266,7 @@ public static class PhotonNetwork
     {
         if (!PrefabCache.TryGetValue(prefabName, out GameObject prefab)) { Debug.LogError("Failed to Instantiate prefab: " + prefabName); return null; }
         if (room == null) { Debug.LogError("Failed to Instantiate prefab: " + prefabName + ". Client should be in a room."); return null; }
-        return (GameObject)UnityEngine.Object.Clone(prefab, null, true, position, rotation, g =>
+        return (GameObject)UnityEngine.Object.Clone(prefab, null, position, rotation, g =>
         {
             foreach (PhotonView v in g.GetComponentsInChildrenAll<PhotonView>()) { v.viewID = ++lastViewId; v.ownerPlayer = owner; }
         });

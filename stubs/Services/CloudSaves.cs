@@ -16,13 +16,13 @@ namespace BayatGames.SaveGamePro.Networking
         class Account { public string password; public Dictionary<string, string> values = new Dictionary<string, string>(); }
         static readonly Dictionary<(string url, string user), Account> server = new Dictionary<(string, string), Account>();
 
-        readonly string url, secretKey, username, password;
+        readonly string url, username, password;
         string downloaded;
         public UnityWebRequest Request { get; private set; }
 
         public SaveGameWeb(string url, string secretKey, string username, string password)
         {
-            this.url = url; this.secretKey = secretKey; this.username = username; this.password = password;
+            this.url = url; this.username = username; this.password = password;
         }
 
         IEnumerator Ask(System.Func<Account, int> work)

@@ -44,8 +44,8 @@ namespace GooglePlayGames
             lock (boards)
                 if (user.authenticated && boards.TryGetValue(board, out var b))
                 {
-                    data.Scores = b.OrderBy(p => p.Value).Take(rowCount).Select(p => (IScore)new Score(board, p.Key, p.Value)).ToArray();
-                    if (b.TryGetValue(user.id, out long mine)) { data.Valid = true; data.PlayerScore = new Score(board, user.id, mine); }
+                    data.Scores = b.OrderBy(p => p.Value).Take(rowCount).Select(p => (IScore)new Score(p.Value)).ToArray();
+                    if (b.TryGetValue(user.id, out long mine)) { data.Valid = true; data.PlayerScore = new Score(mine); }
                 }
             StandIn.Post(() => callback(data));
         }
@@ -63,19 +63,17 @@ namespace GooglePlayGames
 
         class Score : IScore
         {
-            public Score(string board, string user, long v) { leaderboardID = board; userID = user; value = v; }
+            public Score(long v) { value = v; }
             public long value { get; }
-            public string userID { get; }
-            public string leaderboardID { get; }
         }
     }
 }
 
 namespace GooglePlayGames.BasicApi
 {
-    public enum LeaderboardStart { TopScores, PlayerCentered }
-    public enum LeaderboardCollection { Public, Social }
-    public enum LeaderboardTimeSpan { Daily, Weekly, AllTime }
+    public enum LeaderboardStart { TopScores }
+    public enum LeaderboardCollection { Public }
+    public enum LeaderboardTimeSpan { AllTime }
 
     public class LeaderboardScoreData
     {

@@ -153,11 +153,7 @@ namespace UnityEngine
         internal static void Disable(GameObject go)
         {
             foreach (Transform t in go.transform.SelfAndDescendants().ToList())
-                foreach (var m in t.gameObject.components.OfType<MonoBehaviour>().ToList())
-                {
-                    routines.RemoveAll(r => r.owner == m);
-                    if (m.awoken && m.enabled) Call(m, "OnDisable");
-                }
+                foreach (var m in t.gameObject.components.OfType<MonoBehaviour>()) routines.RemoveAll(r => r.owner == m);
         }
 
         static void DestroyNow(Object o)

@@ -42,12 +42,9 @@ namespace UnityEngine
 
     public class ControllerColliderHit
     {
-        public Collider collider; public Vector3 normal, point;
+        public Collider collider; public Vector3 normal;
         public Transform transform => collider.transform;
-        public GameObject gameObject => collider.gameObject;
     }
-
-    public enum CollisionFlags { None = 0, Sides = 1, Above = 2, Below = 4 }
 
     /// <summary>Moves, stops against solid boxes, is grounded while standing on one, reports hits and triggers.</summary>
     public class CharacterController : Collider
@@ -59,11 +56,10 @@ namespace UnityEngine
         internal override Vector3 Center => transform.position + center;
         internal override Vector3 Half => new Vector3(radius, Math.Max(height / 2, radius), radius);
 
-        public CollisionFlags Move(Vector3 motion)
+        public void Move(Vector3 motion)
         {
-            if (!enabled) return CollisionFlags.None;
+            if (!enabled) return;
             var hits = new List<ControllerColliderHit>();
-            CollisionFlags flags = CollisionFlags.None;
             bool grounded = false;
             var others = Others(gameObject);
             Vector3 pos = transform.position;
@@ -80,15 +76,13 @@ namespace UnityEngine
                     pos = Set(pos, axis, edge - Get(center, axis));
                     Vector3 n = Set(Vector3.zero, axis, d > 0 ? -1 : 1);
                     if (axis == 1 && d < 0) grounded = true;
-                    flags |= axis == 1 ? (d < 0 ? CollisionFlags.Below : CollisionFlags.Above) : CollisionFlags.Sides;
-                    if (!hits.Any(h => h.collider == c)) hits.Add(new ControllerColliderHit { collider = c, normal = n, point = c.Closest(pos + center) });
+                    if (!hits.Any(h => h.collider == c)) hits.Add(new ControllerColliderHit { collider = c, normal = n });
                 }
             }
             transform.position = pos;
             isGrounded = grounded;
             foreach (var h in hits) StandIn.Send(gameObject, "OnControllerColliderHit", h, false);
             Physics.Triggers(this, others, inside);
-            return flags;
         }
 
         internal static float Get(Vector3 v, int a) => a == 0 ? v.x : a == 1 ? v.y : v.z;
@@ -105,15 +99,14 @@ namespace UnityEngine
         internal HashSet<Collider> touching = new HashSet<Collider>(), inside = new HashSet<Collider>();
     }
 
-    public struct ContactPoint { public Vector3 point, normal; }
+    public struct ContactPoint { public Vector3 point; }
     public class Collision
     {
         public Collider collider; public ContactPoint[] contacts;
         public Transform transform => collider.transform;
-        public GameObject gameObject => collider.gameObject;
     }
 
-    public struct RaycastHit { public Collider collider; public Vector3 point; public float distance; public Transform transform => collider?.transform; }
+    public struct RaycastHit { public Collider collider; }
 
     public static class Physics
     {
@@ -195,7 +188,7 @@ namespace UnityEngine
                     t0 = Math.Max(t0, ta); t1 = Math.Min(t1, tb);
                     miss = t0 > t1;
                 }
-                if (!miss && t0 <= best) { best = t0; hit = new RaycastHit { collider = c, distance = t0, point = o + d * t0 }; }
+                if (!miss && t0 <= best) { best = t0; hit = new RaycastHit { collider = c }; }
             }
             return hit.collider != null;
         }

@@ -17,15 +17,14 @@ namespace UnityEngine
         public static float time { get; private set; }
         public static float unscaledTime { get; private set; }
         public static float unscaledDeltaTime { get; private set; }
-        public static float realtimeSinceStartup => unscaledTime;
         public static float deltaTime => inFixed ? fixedDeltaTime : frameDelta;
         internal static void Advance(float dt) { unscaledDeltaTime = dt; unscaledTime += dt; frameDelta = dt * timeScale; time += frameDelta; }
         internal static void Reset() { timeScale = 1; fixedDeltaTime = 0.02f; time = unscaledTime = unscaledDeltaTime = frameDelta = 0; inFixed = false; }
     }
 
-    public enum KeyCode { None, A, D, W, S, Space, Escape, Mouse0 }
-    public enum TouchPhase { Began, Moved, Stationary, Ended, Canceled }
-    public struct Touch { public TouchPhase phase; public Vector2 position, deltaPosition; public int fingerId; }
+    public enum KeyCode { A, D, W, Escape }
+    public enum TouchPhase { Began, Moved, Ended }
+    public struct Touch { public TouchPhase phase; public Vector2 position, deltaPosition; }
     public class Gyroscope { public bool enabled; public Quaternion attitude = Quaternion.identity; }
 
     /// <summary>Input as a host sets it between frames: Press/Release keys, touches, mouse.</summary>
@@ -49,7 +48,7 @@ namespace UnityEngine
         internal static void Reset() { held.Clear(); EndFrame(); touches.Clear(); gyro = new Gyroscope(); multiTouchEnabled = false; }
     }
 
-    public enum RuntimePlatform { OSXEditor, OSXPlayer, WindowsPlayer, WindowsEditor, IPhonePlayer, Android, LinuxPlayer, LinuxEditor }
+    public enum RuntimePlatform { OSXEditor, WindowsEditor, LinuxPlayer }
 
     public static class Application
     {
@@ -136,14 +135,12 @@ namespace UnityEngine
         public Material() { }
         public Material(Material source) { name = source.name; foreach (var t in source.textures) textures[t.Key] = t.Value; }
         public void SetTexture(string prop, Texture t) => textures[prop] = t;
-        public Texture GetTexture(string prop) => textures.TryGetValue(prop, out var t) ? t : null;
-        public Texture mainTexture => GetTexture("_MainTex");
+        public Texture mainTexture => textures.TryGetValue("_MainTex", out var t) ? t : null;
     }
 
     public class Renderer : Component
     {
         public Material[] sharedMaterials = new Material[0];
-        public bool enabled = true;
         public Material material
         {
             get => sharedMaterials.Length > 0 ? sharedMaterials[0] : null;
@@ -190,7 +187,6 @@ namespace UnityEngine.SceneManagement
         public static Scene GetActiveScene() => StandIn.active;
         /// <summary>Takes effect at the end of the frame.</summary>
         public static void LoadScene(string name) => StandIn.pendingScene = name;
-        public static void LoadScene(int index) => StandIn.pendingScene = StandIn.scenes[index].name;
         internal static void FireChanged(Scene a, Scene b) { foreach (var d in activeSceneChanged?.GetInvocationList() ?? new Delegate[0]) StandIn.Guard(() => ((Events.UnityAction<Scene, Scene>)d)(a, b)); }
         internal static void activeSceneChangedReset() => activeSceneChanged = null;
     }
@@ -221,7 +217,6 @@ namespace UnityEngine.Events
                 catch (System.Reflection.TargetInvocationException e) { System.Runtime.ExceptionServices.ExceptionDispatchInfo.Capture(e.InnerException).Throw(); }
             }
         }
-        public int GetListenerCount() => calls.Count;
     }
     [Serializable]
     public class UnityEvent : UnityEventBase

@@ -45,7 +45,7 @@ namespace UnityEngine
         public Object LoadAsset(string assetName) => StandIn.Prefab(assetName, g => { });
     }
 
-    public class WWW : IDisposable
+    public class WWW
     {
         internal static readonly Dictionary<(string, int), AssetBundle> cache = new Dictionary<(string, int), AssetBundle>();
         public bool isDone { get; private set; }
@@ -72,7 +72,6 @@ namespace UnityEngine
             });
         }
         public static WWW LoadFromCacheOrDownload(string url, int version) => new WWW(url, Math.Max(0, version));
-        public void Dispose() { }
     }
 
     // ---- Social API ----
@@ -117,7 +116,7 @@ namespace UnityEngine.SocialPlatforms
         bool authenticated { get; }
         void Authenticate(Action<bool> callback);
     }
-    public interface IScore { long value { get; } string userID { get; } string leaderboardID { get; } }
+    public interface IScore { long value { get; } }
     public interface ILeaderboard { string id { get; } IScore localUserScore { get; } IScore[] scores { get; } }
 }
 
@@ -130,14 +129,13 @@ namespace UnityEngine.Networking
 {
     public class UnityWebRequestAsyncOperation : AsyncOperation { }
 
-    public class UnityWebRequest : IDisposable
+    public class UnityWebRequest
     {
         readonly string url;
         Dictionary<string, string> headers = new Dictionary<string, string>();
         public long responseCode { get; internal set; }
         public bool isNetworkError { get; internal set; }
         public bool isHttpError => responseCode >= 400;
-        public string text { get; internal set; }
         internal UnityWebRequest(string url) { this.url = url; }
         public static UnityWebRequest Get(string url) => new UnityWebRequest(url);
 
@@ -151,10 +149,9 @@ namespace UnityEngine.Networking
         internal void Answer(int status, string body, AsyncOperation op)
         {
             if (status == 0) isNetworkError = true;
-            else { responseCode = status; text = body; headers["date"] = DateTime.UtcNow.ToString("R"); }
+            else { responseCode = status; headers["date"] = DateTime.UtcNow.ToString("R"); }
             op.isDone = true;
         }
         public string GetResponseHeader(string name) => headers.TryGetValue(name.ToLowerInvariant(), out string v) ? v : null;
-        public void Dispose() { }
     }
 }
