@@ -10,7 +10,7 @@ public static class Program
     public static int Main()
     {
         if (Environment.GetEnvironmentVariable("UNITY_WEB_FOLDER") == null) Environment.SetEnvironmentVariable("UNITY_WEB_FOLDER", Host.WebFolder());
-        if (Environment.GetEnvironmentVariable("UNITY_PREFS_FILE") == null) Environment.SetEnvironmentVariable("UNITY_PREFS_FILE", Path.Combine(Path.GetTempPath(), "gobhop-example-prefs.txt"));
+        if (Environment.GetEnvironmentVariable("UNITY_PREFS_FILE") == null) Environment.SetEnvironmentVariable("UNITY_PREFS_FILE", Path.Combine(Path.GetTempPath(), "example-prefs.txt"));
         Console.WriteLine("web: " + Environment.GetEnvironmentVariable("UNITY_WEB_FOLDER") + ", saves: " + Environment.GetEnvironmentVariable("UNITY_PREFS_FILE"));
         for (int run = 1; run <= 2; run++)
         {

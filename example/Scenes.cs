@@ -376,7 +376,7 @@ public static class Scenes
         var ui = Add<UIUpgrader>(Go("UIUpgrader", c));
         ui.maincontroller = true;
         ui.SwipeSpeed = 5; ui.minswipe = 100;
-        var title = Label("title", c, "GO Bhop"); title.fontSize = 40;
+        var title = Label("title", c, "Title"); title.fontSize = 40;
         ui.FontsFromTargets = new[] { new UIUpgrader.FontsFromTarg { name = "titles", mainTarget = title, targets = new[] { Label("subtitle", c) }, scaling = new[] { 0.5f } } };
         var area = (RectTransform)Go("grid_area", c).transform; area.sizeDelta = new Vector2(400, 100);
         ui.ResizeGrids = new[] { new UIUpgrader.GridConatiner { name = "grid", cotrlollerTarget = area, targetGrid = Add<GridLayoutGroup>(Go("grid", c), g => g.constraint = GridLayoutGroup.Constraint.FixedColumnCount), constraints = new Vector2(3, 1), spacing = new Vector2(10, 10), GridsizeAxis = UIUpgrader.gridsizeaxis.all, AutoSpacing = UIUpgrader.autosp.none, startpadding = new RectOffset() } };

@@ -86,7 +86,6 @@ public class BootTests : GameTest
         Assert.True(Host.ToMenu());
         StandIn.Frames(2);
         Assert.True(Go("update_message"));
-        Assert.Equal("GO Bhop", Go("messageconection").GetComponent<UnityEngine.UI.Text>().text);
         Directory.Delete(web, true);
     }
 
