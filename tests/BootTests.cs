@@ -51,12 +51,27 @@ public class BootTests : GameTest
         Assert.Equal("2:1:3", PlayerPrefs.GetString("CK_MapVersions"));
         Assert.False(Go("update_message"));
 
+        // the next start reads a newer table online; a restart offline rebuilds that one from the cache
+        string web = Path.Combine(Path.GetTempPath(), "web-" + System.Guid.NewGuid());
+        foreach (string f in Directory.GetFiles(Host.WebFolder(), "*", SearchOption.AllDirectories))
+        {
+            string to = Path.Combine(web, Path.GetRelativePath(Host.WebFolder(), f));
+            Directory.CreateDirectory(Path.GetDirectoryName(to));
+            File.WriteAllText(to, File.ReadAllText(f).Replace("Versions:1", "Versions:2"));
+        }
+        System.Environment.SetEnvironmentVariable("UNITY_WEB_FOLDER", web);
+        Assert.True(Host.ToMenu());
+        StandIn.Frames(2);
+        Assert.True(Go("update_message"));
+        Directory.Delete(web, true);
+
         Web(false);
-        Host.Boot();
+        Assert.True(Host.ToMenu());
+        StandIn.Frames(2);
         ep = Find<ExcelParser>();
-        Assert.True(StandIn.Until(() => ep.readstate, 600));
         Assert.False(Globals.haveInternet);
         Assert.False(ep.readsucced);
+        Assert.True(Go("update_message"));
         Assert.Equal("2", ep.GetValueByKey("MapVersions", 0));
         Assert.Equal("1.5", ep.GetValueByKey("JoySens", 0));
     }
@@ -70,23 +85,6 @@ public class BootTests : GameTest
         Assert.True(StandIn.Until(() => ep.readstate, 600));
         Assert.Equal("1", ep.GetValueByKey("MapVersions", 0));
         Assert.Equal("CK_Map:CK_Map id:CK_MapVersions:CK_Bunny Points:CK_Min time:CK_Versions:CK_JoySens:CK_TitleConstraints", PlayerPrefs.GetString("ConfigKeysCount"));
-    }
-
-    [Fact]
-    public void J3_a_newer_version_shows_the_update_message()
-    {
-        string web = Path.Combine(Path.GetTempPath(), "web-" + System.Guid.NewGuid());
-        foreach (string f in Directory.GetFiles(Host.WebFolder(), "*", SearchOption.AllDirectories))
-        {
-            string to = Path.Combine(web, Path.GetRelativePath(Host.WebFolder(), f));
-            Directory.CreateDirectory(Path.GetDirectoryName(to));
-            File.WriteAllText(to, File.ReadAllText(f).Replace("Versions:1", "Versions:2"));
-        }
-        System.Environment.SetEnvironmentVariable("UNITY_WEB_FOLDER", web);
-        Assert.True(Host.ToMenu());
-        StandIn.Frames(2);
-        Assert.True(Go("update_message"));
-        Directory.Delete(web, true);
     }
 
     [Fact]

@@ -26,7 +26,13 @@ public abstract class GameTest : IDisposable
         UnityEngine.Random.InitState(7);
     }
 
-    public void Dispose() => File.Delete(prefsFile);
+    /// <summary>The player stops (writing its prefs) before its prefs file goes.</summary>
+    public void Dispose()
+    {
+        Environment.SetEnvironmentVariable("UNITY_PREFS_FILE", null);
+        StandIn.Reset();
+        File.Delete(prefsFile);
+    }
 
     protected static void Web(bool online) => Environment.SetEnvironmentVariable("UNITY_WEB_FOLDER", online ? Host.WebFolder() : "");
 

@@ -33,6 +33,10 @@ public class LevelTests : GameTest
         Assert.True(Go("finishScreen"));
 
         LeaderboardScoreData_Check((long)(best * 1000));
+
+        ob.gameNext();
+        Assert.True(StandIn.Until(() => Host.In("Canyon") && Find<obmanka>() != ob, 300));
+        Assert.Equal((10, 1), ((int)Globals.points, PlayerPrefs.GetInt("rank")));
         Assert.Empty(Unexpected());
     }
 
@@ -54,7 +58,7 @@ public class LevelTests : GameTest
         for (int i = 0; i < 60; i++) { StandIn.Frame(); top = System.Math.Max(top, p.transform.position.y); }
         Assert.InRange(top, 1.5f, 2.5f);
         Assert.Contains(p.footsteps_def, p.audio_source.played);
-        Assert.StartsWith("Speed: 4.00", Label("gameCanvas/SpeedText").text);
+        Assert.Equal("Speed: 4.00", Label("gameCanvas/SpeedText").text);
         float yaw = p.transform.eulerAngles.y;
         Input.Press(KeyCode.A);
         StandIn.Seconds(0.5f);

@@ -42,6 +42,9 @@ public class MultiplayerTests : GameTest
         Assert.Equal(("*** guys", "Fun run", "Players: 1"), (open.room_nameshown.text, open.roommapshown.text, open.player_count.text));
         Assert.True(open.notloaded.activeSelf);
         Assert.Equal(2, race.childCount);
+        PhotonNetwork.AddRoom("gorace_late", Map("Canyon:Late"), "h");
+        StandIn.Frame();
+        Assert.Equal("Late", race.GetChild(2).GetComponent<raceblock>().roommapshown.text);
         mp.race_privatective(true);
         var locked = race.GetChild(1).GetComponent<raceblock>();
         Assert.Equal(("locked", "Secret", "1234"), (locked.room_nameshown.text, locked.roommapshown.text, locked.password.GetComponentInChildren<Text>().text));

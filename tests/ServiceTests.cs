@@ -60,6 +60,18 @@ public class ServiceTests : GameTest
         Assert.Contains("Update Ready", StandIn.log);
         Assert.Contains("Get me 'TestKey1' value: 2", StandIn.log);
         StandIn.Frame();
+        CloudPrefs.PlayerPrefs.SetInt("Score", 1234, true);
+        CloudPrefs.PlayerPrefs.SetFloat("Ratio", 0.25f, true);
+        CloudPrefs.PlayerPrefs.Save(true);
+        StandIn.Frame();
+
+        // a restart of the same install: one example, the values read back as numbers
+        Host.Boot();
+        StandIn.LoadScene("cloudprefs");
+        StandIn.Frames(3);
+        Assert.Single(StandIn.log, "Update Ready");
+        Assert.Contains("TestKey1 exist on the cloud?: True", StandIn.log);
+        Assert.Equal((1234, 0.25f), (CloudPrefs.PlayerPrefs.GetInt("Score", true), CloudPrefs.PlayerPrefs.GetFloat("Ratio", true)));
 
         CloudPrefs.PlayerPrefs.UpdateFromCloud();
         StandIn.Frame();
@@ -84,6 +96,16 @@ public class ServiceTests : GameTest
         CloudPrefs.PlayerPrefs.UpdateFromCloud();
         StandIn.Frame();
         Assert.False(CloudPrefs.PlayerPrefs.HasKey("Name", true));
+
+        // a fresh install (no saved prefs) has a store of its own
+        CloudPrefs.PlayerPrefs.SetInt("Kept", 1, true);
+        CloudPrefs.PlayerPrefs.Save(true);
+        StandIn.Frame();
+        Environment.SetEnvironmentVariable("UNITY_PREFS_FILE", "");
+        Host.Boot();
+        CloudPrefs.PlayerPrefs.UpdateFromCloud();
+        StandIn.Frame();
+        Assert.False(CloudPrefs.PlayerPrefs.HasKey("Kept", true));
 
         string error = null;
         CloudPrefs.PlayerPrefs.connectionError.AddListener(e => error = e);

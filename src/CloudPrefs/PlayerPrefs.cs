@@ -194,8 +194,7 @@ namespace CloudPrefs {
             private static T Buffer_GetValue<T>(string key, T defaultValue) {
                 if(prefsBuffer.ContainsKey(key)) {
                     if (((typeof(T) == typeof(string)) && (prefsTypesBuffer[key]==prefTypes.STRING)) || ((typeof(T) == typeof(int)) && (prefsTypesBuffer[key]==prefTypes.INT)) || ((typeof(T) == typeof(float)) && (prefsTypesBuffer[key]==prefTypes.FLOAT))) {
-                        // Values loaded from the service come from PrefsObject.value, so this cast
-                        // succeeds only if that field's runtime type matches T.
+                        // LoadBuffer stores loaded values as their key's type, so the cast matches T.
                         return (T)prefsBuffer[key];
                     }
                 } 
@@ -264,11 +263,12 @@ namespace CloudPrefs {
                 if(queryAction == CloudPrefsConnector.QueryType.UPDT) {
                     PrefsObject[] po = JsonHelper.JsonArray<PrefsObject>(response);
                     for(int i = 0; i < po.Length; i++) {
-                        // Add throws if the reply lists the same key twice.
-                        prefsBuffer.Add(po[i].key,po[i].value);
                         // Type names are parsed case-insensitively, so "int" and "INT" both map to
                         // prefTypes.INT; an unknown name throws.
                         prefTypes tp = (prefTypes)System.Enum.Parse(typeof(prefTypes),po[i].type,true);
+                        // Add throws if the reply lists the same key twice. Values arrive as text,
+                        // so INT and FLOAT keys are read back as their numbers.
+                        prefsBuffer.Add(po[i].key,tp == prefTypes.INT ? (object)int.Parse(po[i].value) : tp == prefTypes.FLOAT ? (object)float.Parse(po[i].value) : po[i].value);
                         
                         prefsTypesBuffer.Add(po[i].key,tp);
                     }

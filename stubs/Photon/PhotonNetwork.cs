@@ -136,7 +136,7 @@ public static class PhotonNetwork
     /// <summary>Host: set to make the server unreachable.</summary>
     public static bool unreachable;
 
-    static PhotonNetwork() { StandIn.OnReset(Reset); }
+    static PhotonNetwork() { StandIn.OnReset(Reset); StandIn.OnTick(AnnounceRoomList); }
     static void Reset()
     {
         lastViewId = 0; lastPlayerId = 1; _offline = false; connected = insideLobby = false; room = joining = null;
@@ -181,6 +181,15 @@ public static class PhotonNetwork
     }
 
     public static RoomInfo[] GetRoomList() => cloud.Where(r => r.IsVisible).Cast<RoomInfo>().ToArray();
+
+    static string listed;
+    /// <summary>Each frame: a client in the lobby hears of any room opened, changed or closed since the last one.</summary>
+    static void AnnounceRoomList()
+    {
+        string now = string.Join("|", GetRoomList().Select(r => r.Name + "/" + r.PlayerCount + "/" + r.IsOpen + "/" + string.Join(",", r.CustomProperties.Select(p => p.Key + "=" + p.Value))));
+        if (insideLobby && now != listed) StandIn.Broadcast("OnReceivedRoomListUpdate");
+        listed = now;
+    }
 
     static Room joining;
 

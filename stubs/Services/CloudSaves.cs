@@ -46,7 +46,7 @@ namespace BayatGames.SaveGamePro.Networking
     }
 }
 
-/// <summary>The CloudPrefs service's connector: keeps the cloud's keys per user id ("CloudPrefs_UID").</summary>
+/// <summary>The CloudPrefs service's connector: keeps the cloud's keys per user id, stored under "CloudPrefs_UID" (a new one when none is stored).</summary>
 public class CloudPrefsConnector
 {
     public enum QueryType { UPDT, SVAL, DKEY, DALL }
@@ -66,6 +66,7 @@ public class CloudPrefsConnector
         if (!Web.Online) answer = GetErrorString() + "Cannot resolve destination host";
         else
         {
+            if (!PlayerPrefs.HasKey("CloudPrefs_UID")) PlayerPrefs.SetString("CloudPrefs_UID", System.Guid.NewGuid().ToString());
             string uid = PlayerPrefs.GetString("CloudPrefs_UID");
             if (!cloud.TryGetValue(uid, out var keys)) cloud[uid] = keys = new Dictionary<string, Entry>();
             switch (type)

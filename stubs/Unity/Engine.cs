@@ -33,9 +33,11 @@ namespace UnityEngine
         /// <summary>Set by Application.Quit: no further frame runs.</summary>
         public static bool quit;
 
-        /// <summary>Forgets every object, scene, setting and service state, as a fresh start of the player.</summary>
+        /// <summary>Restarts the player: writes PlayerPrefs as on quit, destroys and forgets every object, scene, setting and service state.</summary>
         public static void Reset()
         {
+            PlayerPrefs.Save();
+            foreach (GameObject g in all) { g.destroyed = true; foreach (var c in g.components) c.destroyed = true; }
             all.Clear(); destroyQueue.Clear(); routines.Clear(); invokes.Clear(); scenes.Clear();
             while (mainThread.TryDequeue(out _)) { }
             log.Clear(); exceptions.Clear();
@@ -80,6 +82,7 @@ namespace UnityEngine
         public static void Frame()
         {
             if (quit) return;
+            DoSceneLoad();
             frameCount++;
             Time.Advance(1f / 60f);
             for (bool again = true; again;)

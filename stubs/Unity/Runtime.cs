@@ -59,7 +59,7 @@ namespace UnityEngine
         /// <summary>True for this unmodified build; a host may set it false to try the game's check.</summary>
         public static bool genuine = true;
         public static readonly List<string> openedUrls = new List<string>();
-        public static void Quit() { StandIn.quit = true; Debug.Log("Application.Quit"); }
+        public static void Quit() { PlayerPrefs.Save(); StandIn.quit = true; Debug.Log("Application.Quit"); }
         public static void OpenURL(string url) => openedUrls.Add(url);
         internal static void Reset() { targetFrameRate = -1; runInBackground = false; genuine = true; openedUrls.Clear(); }
     }
@@ -87,13 +87,14 @@ namespace UnityEngine
     }
 
     /// <summary>
-    /// Kept in memory; Save writes them to the file named by UNITY_PREFS_FILE, and a reset of the
-    /// engine reads them back from it. With no file named they live in memory only.
+    /// Kept in memory and read at the start of the player from the file named by UNITY_PREFS_FILE;
+    /// Save, quitting and a restart (a reset of the engine) write them back to that file. With no
+    /// file named they live in memory only.
     /// </summary>
     public static class PlayerPrefs
     {
         static Dictionary<string, object> prefs = new Dictionary<string, object>();
-        static string File => Environment.GetEnvironmentVariable("UNITY_PREFS_FILE");
+        static string File;
         public static int GetInt(string key, int d = 0) => prefs.TryGetValue(key, out object v) && v is int i ? i : d;
         public static float GetFloat(string key, float d = 0) => prefs.TryGetValue(key, out object v) && v is float f ? f : d;
         public static string GetString(string key, string d = "") => prefs.TryGetValue(key, out object v) && v is string s ? s : d;
@@ -111,6 +112,7 @@ namespace UnityEngine
         }
         internal static void Load()
         {
+            File = Environment.GetEnvironmentVariable("UNITY_PREFS_FILE");
             prefs = new Dictionary<string, object>();
             if (string.IsNullOrEmpty(File) || !System.IO.File.Exists(File)) return;
             foreach (string line in System.IO.File.ReadAllLines(File))
@@ -185,7 +187,7 @@ namespace UnityEngine.SceneManagement
     {
         public static event Events.UnityAction<Scene, Scene> activeSceneChanged;
         public static Scene GetActiveScene() => StandIn.active;
-        /// <summary>Takes effect at the end of the frame.</summary>
+        /// <summary>Takes effect at the end of the frame, or before the next one when asked between frames.</summary>
         public static void LoadScene(string name) => StandIn.pendingScene = name;
         internal static void FireChanged(Scene a, Scene b) { foreach (var d in activeSceneChanged?.GetInvocationList() ?? new Delegate[0]) StandIn.Guard(() => ((Events.UnityAction<Scene, Scene>)d)(a, b)); }
         internal static void activeSceneChangedReset() => activeSceneChanged = null;
@@ -213,6 +215,7 @@ namespace UnityEngine.Events
         {
             foreach (Delegate d in calls.ToList())
             {
+                if (d.Target is Object o && o.destroyed) continue;
                 try { d.DynamicInvoke(args); }
                 catch (System.Reflection.TargetInvocationException e) { System.Runtime.ExceptionServices.ExceptionDispatchInfo.Capture(e.InnerException).Throw(); }
             }
