@@ -38,10 +38,10 @@ public static class Host
 
     public static T Find<T>() where T : UnityEngine.Object => UnityEngine.Object.FindObjectOfType<T>();
 
-    /// <summary>Plays a map from the menu until its level has wired the local player.</summary>
-    public static BHopController Play(string map)
+    /// <summary>Plays a map from a menu list (the maps, or the race create panel's) until its level has wired the local player.</summary>
+    public static BHopController Play(string map, string list = "sp_maps")
     {
-        GameObject.Find("sp_maps/" + map).GetComponent<UnityEngine.UI.Button>().onClick.Invoke();
+        GameObject.Find(list + "/" + map).GetComponent<UnityEngine.UI.Button>().onClick.Invoke();
         StandIn.Until(() => In(map) && GameObject.Find("playa_local") != null && Find<obmanka>().bhop_controller != null, 600);
         StandIn.Frames(2);
         return GameObject.Find("playa_local")?.GetComponent<BHopController>();

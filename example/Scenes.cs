@@ -161,12 +161,17 @@ public static class Scenes
         Add<CharacterManager>(Go("CharacterManager"), m => Characters(m, c, ranks));
 
         var search = Add<mapsearchHandler>(Go("mapsearchHandler"));
-        Transform spList = Go("sp_maps", c).transform;
+        var mp = Add<multiplayerManager>(Go("multiplayerManager"));
+        // the race create panel (shown by the create filter): name, title, password, and the maps to create it on
+        var create = Go("race_createpanel", c, false);
+        mp.race_createname = Add<InputField>(Go("race_createname", create.transform));
+        mp.race_createtitle = Add<InputField>(Go("race_createtitle", create.transform));
+        mp.race_createpass = Add<InputField>(Go("race_createpass", create.transform));
+        Transform spList = Go("sp_maps", c).transform, raceList = Go("race_maps", create.transform).transform, viewList = Go("view_maps", c).transform;
         var families = new[] { Maps.Select(m => { var e = MapEntry(m, spList, false); Add<Button>(e).onClick.AddListener(() => mm.playMap(m)); return e; }).ToArray(), mm.mp_mapsobjs,
-            Maps.Select(m => MapEntry(m, Go("race_maps", c).transform, false)).ToArray(), Maps.Select(m => MapEntry(m, Go("view_maps", c).transform, false)).ToArray() };
+            Maps.Select(m => { var e = MapEntry(m, raceList, false); Add<Button>(e).onClick.AddListener(() => mp.race_create(m)); return e; }).ToArray(), Maps.Select(m => MapEntry(m, viewList, false)).ToArray() };
         search.maps_panel = families[0];
 
-        var mp = Add<multiplayerManager>(Go("multiplayerManager"));
         var mvc = Add<MapsVersionController>(Go("MapsVersionController"), v =>
         {
             v.startloadingpan = Go("startloadingpan", c);
@@ -198,10 +203,12 @@ public static class Scenes
             b.player_count = Label("player_count", g.transform);
             b.notloaded = Go("notloaded", g.transform); b.password = Go("password", g.transform);
             Label("password_text", b.password.transform); b.icon = Img("icon", g.transform);
+            Add<Button>(g).onClick.AddListener(b.selectRace);
         }));
         mp.race_joinwin = Go("race_joinwin", c, false);
         var join = mp.race_joinwin;
         Add<Button>(join).onClick.AddListener(() => join.SetActive(false));
+        Btn("race_joinbtn", join.transform, mp.race_join);
         mp.race_notrooms = Go("race_notrooms", c, false);
         mp.race_joinwinname = Add<InputField>(Go("race_joinwinname", c));
         mp.mp_slots = new GameObject[0];
@@ -210,6 +217,9 @@ public static class Scenes
         mp.MPMap_sprites = Assets<Sprite>(Maps.Select(m => "icon_" + m).ToArray());
         mp.pl_online = Label("pl_online", c);
         mp.race_toggles = new[] { Img("race_open", c), Img("race_private", c), Img("race_create", c) };
+        var createFilter = Add<Toggle>(mp.race_toggles[2].gameObject);
+        createFilter.onValueChanged.AddListener(mp.race_createactive);
+        createFilter.onValueChanged.AddListener(create.SetActive);
 
         Add<UpdatesCheker>(Go("UpdatesCheker"), u => { u.curVersion = 1; u.message = Go("update_message", c, false); u.messageconection = Label("messageconection", c); });
         Add<NoAdsHandler>(Go("NoAdsHandler"), n => { n.removeads_btn1 = Go("removeads_btn", c); n.restore_btn1 = Go("restore_btn", c, false); });
@@ -366,9 +376,8 @@ public static class Scenes
             var gloves = Add<SkinnedMeshRenderer>(Go("gloves", model.transform), r => r.sharedMaterials = new[] { Asset<Material>("body" + n), Asset<Material>("gloves" + n) });
             m.Characters[i] = new CharacterManager.CharacterContainer { name = "char" + i, mesh_model = model, glovesmesh = gloves, rotate_speed = 30 };
         }
-        m.renderTextures = Assets<RenderTexture>("rt0", "rt1");
-        m.meshes = new[] { Go("render_slot0").transform, Go("render_slot1").transform };
-        m.meshes[1].position = new Vector3(10, 0, 0);
+        m.renderTextures = Assets<RenderTexture>("rt0", "rt1", "rt2");
+        m.meshes = Enumerable.Range(0, 3).Select(i => { var t = Go("render_slot" + i).transform; t.position = new Vector3(10 * i, 0, 0); return t; }).ToArray();
     }
 
     static void MenuUi(Transform c)
@@ -521,16 +530,16 @@ public static class Scenes
         b.hands = Go("hands", cam);
         Transform h = b.hands.transform;
         SkinnedMeshRenderer R(string n, Transform parent, int mats) => Add<SkinnedMeshRenderer>(Go(n, parent), r => r.sharedMaterials = Enumerable.Range(0, mats).Select(i => Asset<Material>(n + "_mat" + i)).ToArray());
-        b.handsKnife = Go("handsKnife", h); b.knife_vis = R("knife_vis", b.handsKnife.transform, 3);
-        b.handsBayonet = Go("handsBayonet", h); b.bayonet1_vis = R("bayonet1_vis", b.handsBayonet.transform, 1); b.bayonet2_vis = R("bayonet2_vis", b.handsBayonet.transform, 2);
-        b.handsButterfly = Go("handsButterfly", h); b.butterfly_vis = R("butterfly_vis", b.handsButterfly.transform, 3);
-        b.handsKarambit = Go("handsKarambit", h); b.karambit_vis = R("karambit_vis", b.handsKarambit.transform, 3);
-        b.handsGlock18 = Go("handsGlock18", h); b.glock18_vis1 = R("glock18_vis1", b.handsGlock18.transform, 1); b.glock18_vis2 = R("glock18_vis2", b.handsGlock18.transform, 2);
-        b.handsUSP = Go("handsUSP", h); b.usp_vis1 = R("usp_vis1", b.handsUSP.transform, 1); b.usp_vis2 = R("usp_vis2", b.handsUSP.transform, 2);
-        b.handsAK47 = Go("handsAK47", h); b.ak47_vis1 = R("ak47_vis1", b.handsAK47.transform, 1); b.ak47_vis2 = R("ak47_vis2", b.handsAK47.transform, 2);
+        b.handsKnife = Go("handsKnife", h, false); b.knife_vis = R("knife_vis", b.handsKnife.transform, 3);
+        b.handsBayonet = Go("handsBayonet", h, false); b.bayonet1_vis = R("bayonet1_vis", b.handsBayonet.transform, 1); b.bayonet2_vis = R("bayonet2_vis", b.handsBayonet.transform, 2);
+        b.handsButterfly = Go("handsButterfly", h, false); b.butterfly_vis = R("butterfly_vis", b.handsButterfly.transform, 3);
+        b.handsKarambit = Go("handsKarambit", h, false); b.karambit_vis = R("karambit_vis", b.handsKarambit.transform, 3);
+        b.handsGlock18 = Go("handsGlock18", h, false); b.glock18_vis1 = R("glock18_vis1", b.handsGlock18.transform, 1); b.glock18_vis2 = R("glock18_vis2", b.handsGlock18.transform, 2);
+        b.handsUSP = Go("handsUSP", h, false); b.usp_vis1 = R("usp_vis1", b.handsUSP.transform, 1); b.usp_vis2 = R("usp_vis2", b.handsUSP.transform, 2);
+        b.handsAK47 = Go("handsAK47", h, false); b.ak47_vis1 = R("ak47_vis1", b.handsAK47.transform, 1); b.ak47_vis2 = R("ak47_vis2", b.handsAK47.transform, 2);
         Add<MeshRenderer>(Go("mag", b.ak47_vis1.transform));
-        b.handsM4A1 = Go("handsM4A1", h); b.m4a1_vis1 = R("m4a1_vis1", b.handsM4A1.transform, 1); b.m4a1_vis2 = R("m4a1_vis2", b.handsM4A1.transform, 2);
-        b.handsAWP = Go("handsAWP", h); b.awp_vis1 = R("awp_vis1", b.handsAWP.transform, 2); b.awp_vis2 = R("awp_vis2", b.handsAWP.transform, 2);
+        b.handsM4A1 = Go("handsM4A1", h, false); b.m4a1_vis1 = R("m4a1_vis1", b.handsM4A1.transform, 1); b.m4a1_vis2 = R("m4a1_vis2", b.handsM4A1.transform, 2);
+        b.handsAWP = Go("handsAWP", h, false); b.awp_vis1 = R("awp_vis1", b.handsAWP.transform, 2); b.awp_vis2 = R("awp_vis2", b.handsAWP.transform, 2);
         b.knife_invset = KnifeSprites.Select(s => Asset<Material>("knife_" + s.name)).ToArray();
         b.gloves_invset = GloveSprites.Select(s => Asset<Material>("gloves_" + s.name)).ToArray();
         b.character_textures = Assets<Texture>("char0", "char1", "char2", "char3");

@@ -20,6 +20,9 @@ public class multiplayerManager : MonoBehaviour
     public GameObject race_joinwin;
     public GameObject race_notrooms;
     public InputField race_joinwinname;
+    public InputField race_createname;
+    public InputField race_createtitle;
+    public InputField race_createpass;
 
     public GameObject[] mp_slots;
     public Transform content_slot;
@@ -126,6 +129,38 @@ public class multiplayerManager : MonoBehaviour
         race_toggles[2].color = new Color(_c.r, _c.g, _c.b, state ? 0 : 255);
 
         OnReceivedRoomListUpdate();
+    }
+
+    /// <summary>
+    /// The join window's button: joins the listed race named in race_joinwinname, on its map, in
+    /// the race mode the menu has chosen.
+    /// </summary>
+    public void race_join()
+    {
+        for (int i = 1; i < race_panel.transform.childCount; i++)
+        {
+            raceblock _rb = race_panel.transform.GetChild(i).GetComponent<raceblock>();
+            if (_rb.gameObject.activeSelf && _rb.room_name.text == race_joinwinname.text)
+            {
+                Globals.raceRoomName = "gorace_" + _rb.room_name.text;
+                Globals.raceMap = _rb.roommapshown.text;
+                Globals.racePass = _rb.password.activeSelf ? _rb.password.GetComponentInChildren<Text>().text : string.Empty;
+                _mmanager.playMap(_rb.roommap.text);
+                return;
+            }
+        }
+    }
+
+    /// <summary>
+    /// A map button of the create panel: the level creates the race room from the name, title
+    /// and password given there.
+    /// </summary>
+    public void race_create(string map)
+    {
+        Globals.raceRoomName = "gorace_" + race_createname.text;
+        Globals.raceMap = race_createtitle.text;
+        Globals.racePass = race_createpass.text;
+        _mmanager.playMap(map);
     }
 
     void refreshPause()

@@ -14,4 +14,11 @@ public class raceblock : MonoBehaviour {
 	void Update () {
 		
 	}
+
+	// The slot's button: opens the join window for this race.
+	public void selectRace () {
+		multiplayerManager mp = FindObjectOfType<multiplayerManager>();
+		mp.race_joinwinname.text = room_name.text;
+		mp.race_joinwin.SetActive(true);
+	}
 }

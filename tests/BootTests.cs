@@ -116,7 +116,8 @@ public class BootTests : GameTest
     {
         Assert.True(Host.ToMenu());
         var mvc = Find<MapsVersionController>();
-        Assert.Equal(new[] { "Arena", "Canyon", "Dust" }, Enumerable.Range(0, 3).Select(i => Go("sp_maps").transform.GetChild(i).name));
+        foreach (string list in new[] { "sp_maps", "race_createpanel/race_maps", "view_maps" })
+            Assert.Equal(new[] { "Arena", "Canyon", "Dust" }, Enumerable.Range(0, 3).Select(i => Go("menuCanvas").transform.Find(list).GetChild(i).name));
         Assert.All(Scenes.Maps, m => Assert.False(mvc.IsMapUpToDate(m)));
         Assert.Equal("0~0~0", PlayerPrefs.GetString("CurMapVersions"));
 

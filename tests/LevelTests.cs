@@ -219,8 +219,8 @@ public class LevelTests : GameTest
             PlayerPrefs.SetInt("curr_invID", 12);
             PlayerPrefs.SetInt("curr_invIDGloves", 3);
         });
-        Assert.True(p.handsBayonet.activeSelf);
-        Assert.False(p.handsKnife.activeSelf);
+        var groups = new[] { p.handsKnife, p.handsBayonet, p.handsButterfly, p.handsKarambit, p.handsGlock18, p.handsUSP, p.handsAK47, p.handsM4A1, p.handsAWP };
+        Assert.Equal(new[] { p.handsBayonet }, groups.Where(g => g.activeSelf));
         Assert.Same(p.AnimControls[1], p.AnimCont);
         Assert.Same(p.knife_invset[11], p.bayonet1_vis.materials[0]);
         Assert.Equal("gloves_Latex", p.bayonet2_vis.materials[0].name);

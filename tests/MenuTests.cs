@@ -181,11 +181,12 @@ public class MenuTests : GameTest
         Assert.True(Host.ToMenu(() => PlayerPrefs.SetInt("curr_invIDGloves", 4)));
         StandIn.Frames(2);
         var cm = Find<CharacterManager>();
-        Assert.Equal(new[] { "rt0", "rt1" }, cm.rawImages.Take(2).Select(r => r.texture.name));
+        Assert.Equal(new[] { "rt0", "rt1", "rt2" }, cm.rawImages.Take(3).Select(r => r.texture.name));
         Assert.Null(cm.rawImages[3].texture);
         Assert.True(cm.Characters[0].mesh_model.activeSelf);
         Assert.False(cm.Characters[3].mesh_model.activeSelf);
         Assert.False(cm.equip_buttons[1].interactable);
+        Assert.False(cm.equip_buttons[2].interactable);
         Assert.Equal(cm.Parametrs[2].color, cm.lightingUIs[1].color);
         Assert.Equal("rank2", cm.rangsImages[1].sprite.name);
 

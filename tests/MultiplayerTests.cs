@@ -160,17 +160,17 @@ public class MultiplayerTests : GameTest
     }
 
     [Fact]
-    public void J16_race_counts_down_waits_for_two_and_the_finisher_wins()
+    public void J16_race_created_counts_down_waits_for_two_and_the_finisher_wins()
     {
         Lobby();
         Find<modeManager>().setMode_MP_RaceBhop();
-        Globals.raceRoomName = "gorace_fun";
-        Globals.raceMap = "Fun";
-        Globals.racePass = "";
-        var me = Host.Play("Canyon");
+        GameObject.Find("race_create").GetComponent<Toggle>().isOn = true;
+        var mp = Find<multiplayerManager>();
+        mp.race_createname.text = "fun";
+        mp.race_createtitle.text = "Fun";
+        var me = Host.Play("Canyon", "race_createpanel/race_maps");
         Assert.NotNull(me);
-        Assert.Equal("Canyon:Fun", PhotonNetwork.room.CustomProperties["map"]);
-        Assert.Equal(("CHAT_APP_ID_RACE", "gorace_fun"), (Find<ChatNewGui>().chatClient.AppId, Find<ChatNewGui>().chatClient.PublicChannels.Single()));
+        Assert.Equal("Canyon:Fun", PhotonNetwork.cloud.Single(r => r.Name == "gorace_fun").CustomProperties["map"]);
         var rc = Find<raceController>();
         Host.Touch();
         Assert.Equal("Race starts in: 30", rc.raceUIs[0].text);
@@ -203,6 +203,29 @@ public class MultiplayerTests : GameTest
         StandIn.Seconds(0.2f);
         Assert.Equal("rival wins!!!\nTime: 9.5 s", rc.raceUIs[1].text);
         Assert.True(rc.racebegan);
+    }
+
+    [Fact]
+    public void J16_J17_a_race_another_client_opened_is_joined_from_its_block()
+    {
+        Lobby();
+        Find<modeManager>().setMode_MP_RaceSpeed();
+        PhotonNetwork.AddRoom("gorace_sprint", Map("Dust:Sprintprivate:42"), "opener");
+        var mp = Find<multiplayerManager>();
+        mp.race_privatective(true);
+        GameObject.Find("race_panel").transform.GetChild(1).GetComponent<Button>().onClick.Invoke();
+        Assert.Equal("sprint", mp.race_joinwinname.text);
+        GameObject.Find("race_joinwin/race_joinbtn").GetComponent<Button>().onClick.Invoke();
+        Assert.True(StandIn.Until(() => Host.In("Dust") && GameObject.Find("playa_local"), 600));
+        Assert.Equal(("gorace_sprint", 2), (PhotonNetwork.room.Name, PhotonNetwork.room.PlayerCount));
+        Assert.Equal(("CHAT_APP_ID_RACE", "gorace_sprint"), (Find<ChatNewGui>().chatClient.AppId, Find<ChatNewGui>().chatClient.PublicChannels.Single()));
+
+        // left alone, the countdown restarts and the room keeps its title and password
+        PhotonNetwork.RemoveRemotePlayer(PhotonNetwork.playerList.Single(p => p.NickName == "opener"));
+        object val = PhotonNetwork.room.CustomProperties["val"];
+        Assert.True(StandIn.Until(() => !Equals(PhotonNetwork.room.CustomProperties["val"], val), 2400));
+        Assert.Equal("Dust:Sprintprivate:42", PhotonNetwork.room.CustomProperties["map"]);
+        Assert.Empty(Unexpected());
     }
 
     [Fact]
