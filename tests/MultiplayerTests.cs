@@ -234,9 +234,9 @@ public class MultiplayerTests : GameTest
         Host.Boot();
         PhotonNetwork.AddRoom("bhop_open", Map("Canyon"), "x", "y");
         StandIn.LoadScene("checkccus");
-        StandIn.Frames(2);
+        StandIn.Frames(3);
         Assert.Equal(new[] { "3", "2", "1" }, StandIn.log.SkipWhile(l => l != "3").Take(3));
-        Assert.Contains("bhop_open - 2", StandIn.log);
+        Assert.Single(StandIn.log, "bhop_open - 2");
 
         StandIn.LoadScene("photontest");
         StandIn.Frames(3);

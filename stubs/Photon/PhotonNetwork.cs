@@ -170,6 +170,7 @@ public static class PhotonNetwork
         insideLobby = true;
         StandIn.Broadcast("OnJoinedLobby");
         StandIn.Broadcast("OnReceivedRoomListUpdate");
+        listed = RoomListSnapshot();
     }
 
     public static void Disconnect()
@@ -183,10 +184,11 @@ public static class PhotonNetwork
     public static RoomInfo[] GetRoomList() => cloud.Where(r => r.IsVisible).Cast<RoomInfo>().ToArray();
 
     static string listed;
+    static string RoomListSnapshot() => string.Join("|", GetRoomList().Select(r => r.Name + "/" + r.PlayerCount + "/" + r.IsOpen + "/" + string.Join(",", r.CustomProperties.Select(p => p.Key + "=" + p.Value))));
     /// <summary>Each frame: a client in the lobby hears of any room opened, changed or closed since the last one.</summary>
     static void AnnounceRoomList()
     {
-        string now = string.Join("|", GetRoomList().Select(r => r.Name + "/" + r.PlayerCount + "/" + r.IsOpen + "/" + string.Join(",", r.CustomProperties.Select(p => p.Key + "=" + p.Value))));
+        string now = RoomListSnapshot();
         if (insideLobby && now != listed) StandIn.Broadcast("OnReceivedRoomListUpdate");
         listed = now;
     }
