@@ -37,6 +37,8 @@ public class cloudsaveManager : MonoBehaviour
     }
 
     public void Save () {
+        // Sign-in may finish after Start, so the credentials are read again first.
+        Start();
         StartCoroutine(InitSave());
     }
 
@@ -100,6 +102,8 @@ public class cloudsaveManager : MonoBehaviour
     }
 
     public void Load () {
+        // Sign-in may finish after Start, so the credentials are read again first.
+        Start();
         StartCoroutine(InitLoad());
     }
 

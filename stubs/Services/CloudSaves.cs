@@ -1,6 +1,7 @@
 // Replacements for the cloud save services: SaveGamePro's SaveGameWeb and the CloudPrefs
 // connector. They do the server's work themselves, in memory for the life of the process, and
-// answer through the web stand-in: with the web offline every request is a network error.
+// answer through the web stand-in: with the web offline every request is a network error, and
+// SaveGameWeb refuses a request that names no user.
 // Like a server, what they keep lasts for the life of the process, across engine resets.
 using System.Collections;
 using System.Collections.Generic;
@@ -30,7 +31,8 @@ namespace BayatGames.SaveGamePro.Networking
             Request = new UnityWebRequest(url);
             var op = new UnityWebRequestAsyncOperation();
             int status = 0;
-            if (Web.Online)
+            if (Web.Online && string.IsNullOrEmpty(username)) status = 400;
+            else if (Web.Online)
             {
                 var k = (url, username);
                 if (!server.TryGetValue(k, out Account a)) server[k] = a = new Account { password = password };

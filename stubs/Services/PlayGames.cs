@@ -1,5 +1,6 @@
 // Stand-in for Google Play Games (GooglePlayGames): the sign-in and leaderboard service does not
-// run here. Its local user signs in at once when asked; the name and id come from the settings
+// run here. Its local user signs in when asked, answering a few frames later as a network round
+// trip does; the name and id come from the settings
 // PLAYGAMES_USER and PLAYGAMES_ID (default: this machine's user name). Leaderboards are kept in
 // memory for the life of the process, across engine resets: each player's best (lowest) score
 // per board.
@@ -58,7 +59,7 @@ namespace GooglePlayGames
             public string userName => Setting("PLAYGAMES_USER");
             public string id => Setting("PLAYGAMES_ID");
             static string Setting(string n) { string v = Environment.GetEnvironmentVariable(n); return string.IsNullOrEmpty(v) ? Environment.UserName : v; }
-            public void Authenticate(Action<bool> callback) { authenticated = true; callback(true); }
+            public void Authenticate(Action<bool> callback) => Web.Later(4, p => { }, () => { authenticated = true; callback(true); });
         }
 
         class Score : IScore
