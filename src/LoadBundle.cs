@@ -6,7 +6,7 @@ using UnityEngine;
 public class LoadBundle : MonoBehaviour
 {
     private bool isloading;
-    private string platform = "editor";
+    private string platform = "editor/";
     public List<string> loading_queue = new List<string>();
     public List<int> loading_versions = new List<int>();
     private List<List<Component>> queue_owners = new List<List<Component>>();
@@ -34,6 +34,13 @@ public class LoadBundle : MonoBehaviour
             List<Component> temp = new List<Component>();
             temp.AddRange(owners);
             queue_owners.Add(temp);
+        }
+        else
+        {
+            // A bundle already queued also goes to the owners that ask for it later.
+            foreach (Component owner in owners)
+                if (!queue_owners[loading_queue.IndexOf(objname)].Contains(owner))
+                    queue_owners[loading_queue.IndexOf(objname)].Add(owner);
         }
     }
 
@@ -76,6 +83,7 @@ public class LoadBundle : MonoBehaviour
             stopdowloading = false;
             FindObjectOfType<MapsVersionController>().error_func.Invoke();        
         }
+        download.Dispose();
 
 
         loading_queue.RemoveAt(0);
