@@ -41,6 +41,7 @@ public class ExcelParser : MonoBehaviour {
         //  Read HTTP response header date which should contain date and time on remote server
         //  (in GMT time format)
         netTime = myHttpWebRequest.GetResponseHeader("date");
+        myHttpWebRequest.Dispose();
         timestate = false;
     }
 
@@ -102,6 +103,7 @@ public class ExcelParser : MonoBehaviour {
             readstate = true;
             readsucced = true;
         }
+        www.Dispose();
     }
 
     void StartRead () {

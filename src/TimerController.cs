@@ -26,12 +26,13 @@ public class TimerController : MonoBehaviour {
     public bool UpdateTimer()
     {
         bool res = true;
-        // TickCount is milliseconds since boot, held in an int.
-        curentvalue = System.TimeSpan.FromMilliseconds(System.Environment.TickCount);
+        // TickCount is milliseconds since boot, held in an int; read as unsigned it stays positive
+        // past 24.9 days of uptime.
+        curentvalue = System.TimeSpan.FromMilliseconds((uint)System.Environment.TickCount);
 
         if (PlayerPrefs.HasKey("LastSTime"))
         {
-            lastvalue = System.TimeSpan.FromMilliseconds(PlayerPrefs.GetInt("LastSTime"));
+            lastvalue = System.TimeSpan.FromMilliseconds((uint)PlayerPrefs.GetInt("LastSTime"));
             // A stored time above current uptime means the device restarted, so elapsed time is
             // taken as the current uptime.
             if (lastvalue > curentvalue)

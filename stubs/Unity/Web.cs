@@ -72,6 +72,8 @@ namespace UnityEngine
             });
         }
         public static WWW LoadFromCacheOrDownload(string url, int version) => new WWW(url, Math.Max(0, version));
+        /// <summary>Nothing native is held here to release.</summary>
+        public void Dispose() { }
     }
 
     // ---- Social API ----
@@ -153,5 +155,7 @@ namespace UnityEngine.Networking
             op.isDone = true;
         }
         public string GetResponseHeader(string name) => headers.TryGetValue(name.ToLowerInvariant(), out string v) ? v : null;
+        /// <summary>Nothing native is held here to release.</summary>
+        public void Dispose() { }
     }
 }
