@@ -59,10 +59,10 @@ public class CharacterManager : MonoBehaviour {
 	    }
 
         bool change = false;
-        // A change in the number of visible blocks resets the history to zeros, so the compare
-        // below sees a change unless every new index is 0.
+        // A change in the number of visible blocks is a change, and resets the history to zeros.
         if (setIndex.Count != lastindexies.Count)
         {
+            change = true;
             lastindexies = new List<int>();
             for (int i = 0; i < setIndex.Count; i++)
                 lastindexies.Add(0);

@@ -203,6 +203,9 @@ public class MenuTests : GameTest
         StandIn.Frame();
         Assert.Equal("rt1", cm.rawImages[3].texture.name);
         Assert.False(cm.Characters[0].mesh_model.activeSelf);
+        cm.controllerRect2.anchoredPosition = new Vector2(-1000, 0);
+        StandIn.Frame();
+        Assert.False(cm.Characters[3].mesh_model.activeSelf);
 
         cm.UpdateCharactersGrafics();
         Assert.Equal("tex_Harmony", cm.Characters[2].glovesmesh.materials[1].mainTexture.name);
