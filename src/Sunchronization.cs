@@ -66,10 +66,10 @@ public class Sunchronization : MonoBehaviour {
                             doneval += 1;
                             lastchanged = doneval;
 
-                            // The next map is loaded only if doneval times the rounded per-map
-                            // step reaches the shown percent. With 7 maps the step is round(14.29)
-                            // = 14. At doneval 4 the check is 56 >= 43, so it passes.
-                            if (doneval * Mathf.Round(1.0f/excelpars.GetLentghByKey("Map id") * 100) >= int.Parse(SyncValueText.text.Replace("%", string.Empty)))
+                            // The next map is loaded only if doneval times the per-map step
+                            // reaches the shown percent. With 7 maps the step is 14.29. At doneval
+                            // 4 the check is 57.14 >= 43, so it passes.
+                            if (doneval * (1.0f/excelpars.GetLentghByKey("Map id") * 100) >= int.Parse(SyncValueText.text.Replace("%", string.Empty)))
                             {
                                 int p = Mathf.RoundToInt((float)doneval / (float)excelpars.GetLentghByKey("Map id") * 100);
                                 SyncValueText.text = p + "%";

@@ -52,14 +52,7 @@ public class BootTests : GameTest
         Assert.False(Go("update_message"));
 
         // the next start reads a newer table online; a restart offline rebuilds that one from the cache
-        string web = Path.Combine(Path.GetTempPath(), "web-" + System.Guid.NewGuid());
-        foreach (string f in Directory.GetFiles(Host.WebFolder(), "*", SearchOption.AllDirectories))
-        {
-            string to = Path.Combine(web, Path.GetRelativePath(Host.WebFolder(), f));
-            Directory.CreateDirectory(Path.GetDirectoryName(to));
-            File.WriteAllText(to, File.ReadAllText(f).Replace("Versions:1", "Versions:2"));
-        }
-        System.Environment.SetEnvironmentVariable("UNITY_WEB_FOLDER", web);
+        string web = WebCopy(text => text.Replace("Versions:1", "Versions:2"));
         Assert.True(Host.ToMenu());
         StandIn.Frames(2);
         Assert.True(Go("update_message"));

@@ -36,6 +36,20 @@ public abstract class GameTest : IDisposable
 
     protected static void Web(bool online) => Environment.SetEnvironmentVariable("UNITY_WEB_FOLDER", online ? Host.WebFolder() : "");
 
+    /// <summary>Points the web at a copy of stubs/web with each file's text changed by edit; returns the copy's folder.</summary>
+    protected static string WebCopy(Func<string, string> edit)
+    {
+        string web = Path.Combine(Path.GetTempPath(), "web-" + Guid.NewGuid());
+        foreach (string f in Directory.GetFiles(Host.WebFolder(), "*", SearchOption.AllDirectories))
+        {
+            string to = Path.Combine(web, Path.GetRelativePath(Host.WebFolder(), f));
+            Directory.CreateDirectory(Path.GetDirectoryName(to));
+            File.WriteAllText(to, edit(File.ReadAllText(f)));
+        }
+        Environment.SetEnvironmentVariable("UNITY_WEB_FOLDER", web);
+        return web;
+    }
+
     /// <summary>
     /// Logged exceptions, less the one the game throws when a map's
     /// leaderboard is still empty (BHopController.wrupdate reads Scores[0]; see the issue note).

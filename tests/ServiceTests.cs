@@ -143,6 +143,15 @@ public class ServiceTests : GameTest
         Assert.Equal("0%", sync.SyncValueText.text);
         Assert.Equal("33 s", Label("stat_Dust").text);
         Assert.Equal("-.--", Label("stat_Canyon").text);
+
+        // with 23 maps each map is 4.35 %: the sync still reaches the end
+        string web = WebCopy(text => text.Replace("//parametrs", string.Concat(Enumerable.Range(4, 20).Select(i => "Map" + i + ":board_" + i + ":1:10:3\n")) + "//parametrs"));
+        Assert.True(Host.ToMenu());
+        sync = Find<Sunchronization>();
+        sync.Sync();
+        Assert.True(StandIn.Until(() => !sync.gameObject.activeSelf, 120));
+        Assert.Equal("0%", sync.SyncValueText.text);
+        System.IO.Directory.Delete(web, true);
     }
 
     [Fact]
