@@ -219,7 +219,7 @@ public class UIUpgrader : MonoBehaviour {
                     float tdif = width - LastScreen.anchoredPosition.x;
                     LastScreen.anchoredPosition += new Vector2(SwipeSpeed * (tdif > minswipe ? tdif : minswipe) * Time.deltaTime, 0);
                 }
-                else if (LastScreen.anchoredPosition.x != 0)
+                else if (LastScreen.anchoredPosition.x != width)
                 {
                     LastScreen.anchoredPosition = new Vector2(width, LastScreen.anchoredPosition.y);
                     swipped--;

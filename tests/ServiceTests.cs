@@ -266,6 +266,13 @@ public class ServiceTests : GameTest
         ui.SliderReset();
         StandIn.Frame();
         Assert.Equal(20, shop.anchoredPosition.x - GameObject.Find("menuCanvas").GetComponent<Canvas>().pixelRect.width, 1);
+
+        // the canvas scales up mid-slide: the outgoing screen arrives first, the incoming one still ends the slide
+        ui.SwipeFromLast(shop);
+        StandIn.Frames(10);
+        ui.canvas.scaleFactor = 2;
+        Assert.True(StandIn.Until(() => shop.Find("back").gameObject.activeSelf, 300));
+        Assert.Equal(0, shop.anchoredPosition.x);
     }
 
     [Fact]
