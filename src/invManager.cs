@@ -197,6 +197,7 @@ public class invManager : MonoBehaviour {
     /// back one on every sale, even when the sold slot was after it.
     /// </summary>
     public void SellItem() {
+        CountCost(0);
         MetricaEventController.SendEventStat("Weapons/Sell/" + knives_image[knives_slotsID[lastSel_slot] - 1].name);
         List<int> temp = new List<int>(knives_slotsID);
         temp.RemoveAt(lastSel_slot);
@@ -211,8 +212,7 @@ public class invManager : MonoBehaviour {
         curr_invID = knives_slotsID[curr_invSlot];
         PlayerPrefs.SetInt("curr_invID", curr_invID);
         PlayerPrefs.SetInt("curr_invSlot", curr_invSlot);    
-        // sellcost was last set by CountCost; the gloves update in Start runs after the knives
-        // update there, so it may reflect the other item type.
+        // sellcost was set by CountCost(0) above for the knife sold.
         Globals.receivePoints(sellcost);
         PlayerPrefs.SetInt("invKnives_count", invKnives_count);
         PlayerPrefsX.SetIntArray("knives_slotsID", knives_slotsID);
@@ -222,6 +222,7 @@ public class invManager : MonoBehaviour {
     }
 
     public void SellItemGloves() {
+        CountCost(1);
         MetricaEventController.SendEventStat("Gloves/Sell/" + gloves_image[gloves_slotsID[lastSel_slotGloves] - 1].name);
        
             List<int> temp = new List<int>(gloves_slotsID);
@@ -305,8 +306,8 @@ public class invManager : MonoBehaviour {
         int[] cc = GetClassID((t == 0 ? knives_slotsID[lastSel_slot] - 1 : gloves_slotsID[lastSel_slotGloves] - 1).ToString(), t);
             
         sellcost = int.Parse(ClassCostValues[cc[0]].costs[cc[1]]);
-        cost_texts[0].text = "Confirm\n\nSell Gloves, $"+ sellcost;
-        cost_texts[1].text = "Confirm\n\nSell Weapon, $" + sellcost;
+        if (t == 1) cost_texts[0].text = "Confirm\n\nSell Gloves, $"+ sellcost;
+        if (t == 0) cost_texts[1].text = "Confirm\n\nSell Weapon, $" + sellcost;
         for (int i = 2; i<4; i++)
         {
             cost_texts[i].text = "Sell $" + sellcost;

@@ -121,12 +121,13 @@ public class MenuTests : GameTest
         Assert.Equal(2, PlayerPrefs.GetInt("curr_invID"));
         Assert.True(inv.knives_checks[1].activeSelf);
         Assert.Equal("Sell $10", inv.cost_texts[2].text);
+        inv.selectSlot_gloves(1);
+        Assert.Equal("Confirm\n\nSell Weapon, $10", inv.cost_texts[1].text);
         inv.sellitem_btn.onClick.Invoke();
         Assert.Equal(10, (int)Globals.points);
         Assert.Equal(new[] { 1, 12, 0 }, PlayerPrefsX.GetIntArray("knives_slotsID").Take(3));
         Assert.Equal((2, 0, 1), (PlayerPrefs.GetInt("invKnives_count"), PlayerPrefs.GetInt("curr_invSlot"), PlayerPrefs.GetInt("curr_invID")));
 
-        inv.selectSlot_gloves(1);
         inv.SellItemGloves();
         Assert.Equal(30, (int)Globals.points);
         Assert.Equal(1, PlayerPrefs.GetInt("invGloves_count"));
