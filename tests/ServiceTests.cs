@@ -81,7 +81,9 @@ public class ServiceTests : GameTest
         CloudPrefs.PlayerPrefs.SetFloat("Ratio", 0.5f, true);
         CloudPrefs.PlayerPrefs.SetString("Name", "bunny", true);
         CloudPrefs.PlayerPrefs.Save(true);
+        CloudPrefs.PlayerPrefs.UpdateFromCloud();
         StandIn.Frame();
+        Assert.Equal("bunny", CloudPrefs.PlayerPrefs.GetString("Name", true));
         CloudPrefs.PlayerPrefs.DeleteKey("Ratio", true);
         CloudPrefs.PlayerPrefs.Save(true);
         StandIn.Frame();

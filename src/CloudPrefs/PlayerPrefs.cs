@@ -258,16 +258,23 @@ namespace CloudPrefs {
                     connectionError.Invoke(response);
                     return;
                 }
-                // Any reply that is neither an error nor UPDT skips parsing but still unhooks the
-                // listener and raises updateReady.
+                // A reply to another query, such as a save sent meanwhile, is not this update's:
+                // the listener stays for the UPDT reply.
+                if(queryAction != CloudPrefsConnector.QueryType.UPDT) {
+                    return;
+                }
                 if(queryAction == CloudPrefsConnector.QueryType.UPDT) {
                     PrefsObject[] po = JsonHelper.JsonArray<PrefsObject>(response);
                     for(int i = 0; i < po.Length; i++) {
                         // Type names are parsed case-insensitively, so "int" and "INT" both map to
                         // prefTypes.INT; an unknown name throws.
                         prefTypes tp = (prefTypes)System.Enum.Parse(typeof(prefTypes),po[i].type,true);
-                        // Add throws if the reply lists the same key twice. Values arrive as text,
-                        // so INT and FLOAT keys are read back as their numbers.
+                        // A key already in the buffer was set while the reply was on its way and
+                        // keeps that newer value. Values arrive as text, so INT and FLOAT keys are
+                        // read back as their numbers.
+                        if(prefsBuffer.ContainsKey(po[i].key)) {
+                            continue;
+                        }
                         prefsBuffer.Add(po[i].key,tp == prefTypes.INT ? (object)int.Parse(po[i].value) : tp == prefTypes.FLOAT ? (object)float.Parse(po[i].value) : po[i].value);
                         
                         prefsTypesBuffer.Add(po[i].key,tp);
