@@ -235,7 +235,7 @@ public class BHopController : Photon.MonoBehaviour
 
 		//код для того, что бы заспавнить имя игрока в списке игроков в комнате
 		if (this.gameObject.name == "playa_local") {
-			FindObjectOfType<raceController> ().curplayers = this.txt_nickname.text + " (you)" + FindObjectOfType<raceController> ().curplayers;
+			FindObjectOfType<raceController> ().curplayers = this.txt_nickname.text + " (you)" + ((FindObjectOfType<raceController> ().curplayers.Length > 0) ? "~" : string.Empty) + FindObjectOfType<raceController> ().curplayers;
 		} else {
 			// curplayers is a "~"-separated list of nicknames; the local player is put in front
 			// with a " (you)" suffix, and every other player is appended with a separator once the
@@ -414,9 +414,8 @@ public class BHopController : Photon.MonoBehaviour
 			// clients can find this player's animator.
 			myviewid = GetComponent<PhotonView>().viewID;
 
-			Thread wrupdater;
-			wrupdater = new Thread (wrupdate);
-			wrupdater.Start ();
+			// Runs on the main thread: Unity's API and the label may not be touched from another.
+			wrupdate ();
 		}
 		this.speed = this.defSpeed;
 		this.animOff();
@@ -426,8 +425,6 @@ public class BHopController : Photon.MonoBehaviour
 	}
 
 	private void wrupdate(){
-		// This runs on a separate thread started from SStart, and the callback writes to a Unity
-		// Text component.
 		if (Social.localUser.authenticated) {
 			PlayGamesPlatform.Instance.LoadScores (
 				get_MapId(),
@@ -437,8 +434,9 @@ public class BHopController : Photon.MonoBehaviour
 				LeaderboardTimeSpan.AllTime,
 				(LeaderboardScoreData data) => {
 					// Leaderboard values are read back as milliseconds and divided by 1000 to show
-					// seconds with two decimals, e.g. 12345 shows as "12.35".
-					wrUI.text = "WR: " + (((float)data.Scores[0].value)/1000f).ToString("F");
+					// seconds with two decimals, e.g. 12345 shows as "12.35". An empty board shows
+					// "-.--".
+					wrUI.text = data.Scores.Length > 0 ? "WR: " + (((float)data.Scores[0].value)/1000f).ToString("F") : "WR: -.--";
 				});
 		}
 		else{
@@ -1318,10 +1316,11 @@ public class BHopController : Photon.MonoBehaviour
 
 	void OnDestroy(){
 		if (FindObjectOfType<raceController>() != null) {
-			// The nickname is removed from curplayers the same way the spectator list is trimmed
-			// in Start. The guard is needed because raceController may already be destroyed when
-			// the scene is torn down.
-			FindObjectOfType<raceController>().curplayers = FindObjectOfType<raceController>().curplayers.Replace((FindObjectOfType<raceController> ().curplayers.IndexOf (this.txt_nickname.text) > 0 ? "~" : string.Empty) + this.txt_nickname.text, string.Empty);
+			// The player's own entry is removed from curplayers, with its separator. The guard is
+			// needed because raceController may already be destroyed when the scene is torn down.
+			List<string> _players = new List<string> (FindObjectOfType<raceController>().curplayers.Split ('~'));
+			_players.Remove (this.txt_nickname.text + (this.gameObject.name == "playa_local" ? " (you)" : string.Empty));
+			FindObjectOfType<raceController>().curplayers = string.Join ("~", _players.ToArray ());
 		}
 	}
 

@@ -50,11 +50,8 @@ public abstract class GameTest : IDisposable
         return web;
     }
 
-    /// <summary>
-    /// Logged exceptions, less the one the game throws when a map's
-    /// leaderboard is still empty (BHopController.wrupdate reads Scores[0]; see the issue note).
-    /// </summary>
-    protected static List<Exception> Unexpected() => StandIn.exceptions.Where(e => !(e.StackTrace ?? "").Contains("wrupdate")).ToList();
+    /// <summary>Logged exceptions.</summary>
+    protected static List<Exception> Unexpected() => StandIn.exceptions.ToList();
 
     protected static T Find<T>() where T : UnityEngine.Object => Host.Find<T>();
     protected static GameObject Go(string path) => GameObject.Find(path);
