@@ -1,4 +1,5 @@
 using System;
+using System.Collections.Generic;
 using UnityEngine;
 using UnityEngine.UI;
 using ExitGames.Client.Photon;
@@ -66,16 +67,17 @@ public class BHopSpectator : Photon.MonoBehaviour {
 		// to the end.
 		if (gameObject.name == "spectator_local")
 		{
-			FindObjectOfType<raceController>().curspectators = spectatenick + FindObjectOfType<raceController>().curspectators;
+			FindObjectOfType<raceController>().curspectators = spectatenick + (FindObjectOfType<raceController>().curspectators.Length > 0 ? "~" : string.Empty) + FindObjectOfType<raceController>().curspectators;
 		} else
 		{
 			FindObjectOfType<raceController>().curspectators = FindObjectOfType<raceController>().curspectators + (FindObjectOfType<raceController>().curspectators.Length > 0 ? "~" : string.Empty) + spectatenick;
 		}
 
-		// A spectator is no longer a player, so its nick is removed from curplayers. The "~" is
-		// removed with it only when the nick is not first in the list. A nick that is a substring
-		// of another nick also matches.
-		FindObjectOfType<raceController>().curplayers = FindObjectOfType<raceController>().curplayers.Replace((FindObjectOfType<raceController>().curplayers.IndexOf(spectatenick) > 0 ? "~" : string.Empty) + spectatenick, string.Empty);
+		// A spectator is no longer a player, so its nick's entry is removed from curplayers, with
+		// its separator.
+		List<string> _players = new List<string>(FindObjectOfType<raceController>().curplayers.Split('~'));
+		_players.Remove(spectatenick);
+		FindObjectOfType<raceController>().curplayers = string.Join("~", _players.ToArray());
 
 
 		if (photonView.isMine) {
@@ -117,6 +119,9 @@ public class BHopSpectator : Photon.MonoBehaviour {
 		if (photonView.isMine) {
 			if (target) {
 				sendDisconnect(target.GetComponent<PhotonView>().owner);
+				// The old target goes back to how others see it: camera off, body shown.
+				target_cam.gameObject.SetActive(false);
+				target_body.SetActive(true);
 			}
 			tr_playas = GameObject.FindGameObjectsWithTag("Player");
 			// With no tagged players the old target is kept, even though it was already sent a
@@ -253,15 +258,17 @@ public class BHopSpectator : Photon.MonoBehaviour {
 	}
 
 	/// <summary>
-	/// The nick is removed from curspectators with the same rule as for curplayers in Start, and
-	/// only if the race controller still exists.
+	/// The nick's entry is removed from curspectators as from curplayers in Start, and only if the
+	/// race controller still exists.
 	/// </summary>
 	void OnDestroy()
 	{
 		Destroy();
 		if (FindObjectOfType<raceController>() != null)
 		{
-			FindObjectOfType<raceController>().curspectators = FindObjectOfType<raceController>().curspectators.Replace((FindObjectOfType<raceController>().curspectators.IndexOf(spectatenick) > 0 ? "~" : string.Empty) + spectatenick, string.Empty);
+			List<string> _spectators = new List<string>(FindObjectOfType<raceController>().curspectators.Split('~'));
+			_spectators.Remove(spectatenick);
+			FindObjectOfType<raceController>().curspectators = string.Join("~", _spectators.ToArray());
 		}
 	}
 }

@@ -123,6 +123,15 @@ public class MultiplayerTests : GameTest
         Assert.True(hostObj.transform.Find("FirstPersonCharacter").gameObject.activeSelf);
         Assert.False(hostObj.transform.Find("body").gameObject.activeSelf);
         Assert.Equal(hostObj.transform.Find("FirstPersonCharacter").position, sp.sp_Camera.transform.position);
+        var host2 = PhotonNetwork.AddRemotePlayer("host2");
+        PhotonNetwork.InstantiateRemote(host2, "FPSControllerBhop", new Vector3(0, 1, 9), Quaternion.identity);
+        StandIn.Frame();
+        Find<obmanka2>().nextTarget();
+        StandIn.Frame();
+        Assert.NotEqual(hostObj.transform, sp.target);
+        Assert.False(hostObj.transform.Find("FirstPersonCharacter").gameObject.activeSelf);
+        Assert.True(hostObj.transform.Find("body").gameObject.activeSelf);
+        PhotonNetwork.RemoveRemotePlayer(host2);
 
         Find<obmanka2>().changeMode();
         Assert.True(StandIn.Until(() => GameObject.Find("playa_local"), 300));
@@ -182,10 +191,15 @@ public class MultiplayerTests : GameTest
 
         var rival = PhotonNetwork.AddRemotePlayer("rival");
         PhotonNetwork.InstantiateRemote(rival, "FPSControllerBhop", new Vector3(5, 1, 0), Quaternion.identity);
-        PhotonNetwork.InstantiateRemote(PhotonNetwork.AddRemotePlayer("watcher"), "FPSControllerSpectator", Vector3.zero, Quaternion.identity);
+        var watcher = PhotonNetwork.AddRemotePlayer("watcher");
+        PhotonNetwork.InstantiateRemote(watcher, "FPSControllerSpectator", Vector3.zero, Quaternion.identity);
+        PhotonNetwork.InstantiateRemote(PhotonNetwork.AddRemotePlayer("fan"), "FPSControllerSpectator", Vector3.zero, Quaternion.identity);
         StandIn.Seconds(2);
-        Assert.Equal("Players: 3", rc.raceUIs[2].text);
-        Assert.Equal("tester (you)\nrival\nwatcher (spectator)\n", rc.raceUIs[3].text);
+        Assert.Equal("Players: 4", rc.raceUIs[2].text);
+        Assert.Equal("tester (you)\nrival\nwatcher (spectator)\nfan (spectator)\n", rc.raceUIs[3].text);
+        PhotonNetwork.RemoveRemotePlayer(watcher);
+        StandIn.Seconds(2);
+        Assert.Equal("tester (you)\nrival\nfan (spectator)\n", rc.raceUIs[3].text);
         Assert.True(StandIn.Until(() => !rc.racebegan, 2000));
         Assert.Equal(1, Time.timeScale);
 
