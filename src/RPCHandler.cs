@@ -72,7 +72,9 @@ public class RPCHandler : Photon.MonoBehaviour {
 		}
 	}
 	void OnPhotonPlayerDisconnected(PhotonPlayer player){
-		GetComponent<PhotonView> ().RPC ("RPC_Disconnect", PhotonTargets.All, player.NickName, player.ID);
+		// RPC_Disconnect takes a view id: the leaving player's spectator view is found by its owner.
+		PhotonView _view = System.Array.Find (playersViews, v => v != null && v.ownerId == player.ID);
+		GetComponent<PhotonView> ().RPC ("RPC_Disconnect", PhotonTargets.All, player.NickName, _view != null ? _view.viewID : 0);
 	}
 	[PunRPC]
 	private void RPC_SyncAnim(string anim, int id){

@@ -162,6 +162,9 @@ public class MultiplayerTests : GameTest
         PhotonNetwork.RemoveRemotePlayer(viewer);
         StandIn.Frame();
         Assert.Equal("Spectators: 0", Label("gameCanvas/hostViewers").text);
+        PhotonNetwork.remoteRpcs.Clear();
+        StandIn.Frames(5);
+        Assert.DoesNotContain(PhotonNetwork.remoteRpcs, r => r.target == viewer.ToString());
 
         Find<obmanka>().changeMode();
         Assert.True(StandIn.Until(() => GameObject.Find("spectator_local"), 300));

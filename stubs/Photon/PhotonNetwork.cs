@@ -85,6 +85,7 @@ public class PhotonView : Photon.MonoBehaviour
     public int viewID;
     public PhotonPlayer ownerPlayer;
     public PhotonPlayer owner => ownerPlayer ?? PhotonNetwork.player;
+    public int ownerId => owner.ID;
     public bool isMine => ownerPlayer == null || ownerPlayer.IsLocal;
 
     void Awake() { if (viewID == 0) viewID = ++PhotonNetwork.lastViewId; }
