@@ -458,7 +458,8 @@ public class gameManager : MonoBehaviour {
     {
         RoomOptions roomOptions = new RoomOptions { IsVisible = true, IsOpen = true, MaxPlayers = 0 };
         TypedLobby typedLobby = new TypedLobby();
-        if (Globals.isOffline || (Globals.isSpeedrun && !Globals.isMP_SpectatorHost))
+        // Offline mode, chosen or forced by Start, has no other room to join.
+        if (Globals.isOffline || PhotonNetwork.offlineMode || (Globals.isSpeedrun && !Globals.isMP_SpectatorHost))
         {
             PhotonNetwork.CreateRoom(
                 SceneManager.GetActiveScene().name,

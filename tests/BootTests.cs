@@ -102,6 +102,11 @@ public class BootTests : GameTest
         Check(m.setMode_MP_RaceBhop, true, false, false, false, true, false);
         m.setDifficulty(2);
         Assert.Equal(2, Globals.difficulty);
+
+        // not signed in, a host mode's level is played offline
+        Assert.True(Host.ToMenu(() => PlayerPrefs.SetInt("useGPGS", 0)));
+        Find<modeManager>().setMode_MP_Spectator();
+        Assert.NotNull(Host.Play("Canyon"));
     }
 
     [Fact]
