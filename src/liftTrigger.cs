@@ -17,9 +17,8 @@ public class liftTrigger : Photon.MonoBehaviour {
 	}
     void OnTriggerEnter(Collider pl)
     {
-        // Only a collider owned by this client gets boosted; a collider without a BHopController
-        // throws here.
-        if (player && pl.gameObject.GetComponent<BHopController>().photonView.isMine)
+        // Only a player's collider owned by this client gets boosted.
+        if (player && pl.gameObject.GetComponent<BHopController>() && pl.gameObject.GetComponent<BHopController>().photonView.isMine)
         {
             player.velocity.y = boost;
         }
