@@ -435,7 +435,7 @@ public class BHopController : Photon.MonoBehaviour
 					// Leaderboard values are read back as milliseconds and divided by 1000 to show
 					// seconds with two decimals, e.g. 12345 shows as "12.35". An empty board shows
 					// "-.--".
-					wrUI.text = data.Scores.Length > 0 ? "WR: " + (((float)data.Scores[0].value)/1000f).ToString("F") : "WR: -.--";
+					wrUI.text = data.Scores.Length > 0 ? "WR: " + (data.Scores[0].value/1000f).ToString("F") : "WR: -.--";
 				});
 		}
 		else{
@@ -587,20 +587,20 @@ public class BHopController : Photon.MonoBehaviour
 					{
 						// The best time is rounded to two decimals before saving, e.g. 12.3456 is
 						// stored as 12.35.
-						PlayerPrefs.SetFloat(SceneManager.GetActiveScene().name + "_sp", (float)Math.Round((double)Globals.Time, 2));
+						PlayerPrefs.SetFloat(SceneManager.GetActiveScene().name + "_sp", (float)Math.Round(Globals.Time, 2));
 						print("fuck you boy3 " + Globals.Time);
 					}
 					if (PlayerPrefs.GetFloat(SceneManager.GetActiveScene().name + "_sp") == 0)
 					{
-						PlayerPrefs.SetFloat(SceneManager.GetActiveScene().name + "_sp", (float)Math.Round((double)Globals.Time, 2));
+						PlayerPrefs.SetFloat(SceneManager.GetActiveScene().name + "_sp", (float)Math.Round(Globals.Time, 2));
 						print("fuck you boy4 " + Globals.Time);
 					}
 					print(PlayerPrefs.GetFloat(SceneManager.GetActiveScene().name + "_sp"));
 					
 					
 				} else {
-					MetricaEventController.SendEventStat("Gameplay/" + SceneManager.GetActiveScene().name + "/Cheater: " + (string)this.txt_nickname.text);
-					MetricaEventController.SendEventStat("Gameplay/Events/Cheater: " + (string)this.txt_nickname.text);
+					MetricaEventController.SendEventStat("Gameplay/" + SceneManager.GetActiveScene().name + "/Cheater: " + this.txt_nickname.text);
+					MetricaEventController.SendEventStat("Gameplay/Events/Cheater: " + this.txt_nickname.text);
 				}
 
 				this.besttimeUI.text = PlayerPrefs.GetFloat(SceneManager.GetActiveScene().name + "_sp").ToString() + " s";
@@ -1167,7 +1167,7 @@ public class BHopController : Photon.MonoBehaviour
 	{
 		//Обновляем информацию на счетчиках скорости и текущего времени
 		if (photonView.isMine && this.secondsText) {
-			this.secondsText.text = Math.Round((double)Globals.Time, 2) + " s";
+			this.secondsText.text = Math.Round(Globals.Time, 2) + " s";
 			this.speedText.text = "Speed: " + this.speed.ToString("F");
 			this.RPC_Handler.SyncSpeed (this.speed);
 

@@ -25,10 +25,10 @@ public class CaseManager : MonoBehaviour {
 	/// buttons match the new counts.
 	/// </summary>
 	void updateCase_count(){
-		cases_count [0] = (int)Globals.CasesI_count;
-		cases_count [1] = (int)Globals.CasesII_count;
-		cases_count [2] = (int)Globals.CasesIII_count;
-		cases_count [3] = (int)Globals.CasesIV_count;
+		cases_count [0] = Globals.CasesI_count;
+		cases_count [1] = Globals.CasesII_count;
+		cases_count [2] = Globals.CasesIII_count;
+		cases_count [3] = Globals.CasesIV_count;
 
 		knivesCase_text.text = Globals.CasesI_count.ToString ();
 		eliteknivesCase_text.text = Globals.CasesII_count.ToString ();
