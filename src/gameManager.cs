@@ -211,14 +211,14 @@ public class gameManager : MonoBehaviour {
         
         loading_panel2.SetActive(true);
         Time.timeScale = 1f;
-        StartCoroutine(ex());
+        StartCoroutine(exitToMenu());
 
     }
     /// <summary>
     /// The 0.1 s wait lets loading_panel2 show before the blocking LoadScene; the loop body always
     /// runs once because of the break.
     /// </summary>
-    IEnumerator ex()
+    IEnumerator exitToMenu()
     {
         for (; ; )
         {

@@ -109,24 +109,24 @@ public class raceController : Photon.MonoBehaviour
 				// Starts at 1 and the test is strict, so the first refresh waits for one frame of
 				// deltaTime.
 				if(updtaeinfotimer>1){
-					string[] str1 = new string[0];
+					string[] playerNames = new string[0];
 					if (curplayers.Length > 0)
-						str1 = curplayers.Split ('~');
-					string[] str2 = new string[0];
+						playerNames = curplayers.Split ('~');
+					string[] spectatorNames = new string[0];
 					if (curspectators.Length > 0) {
-						str2 = curspectators.Split ('~');
+						spectatorNames = curspectators.Split ('~');
 					}
-					int countn = str1.Length + str2.Length;
+					int countn = playerNames.Length + spectatorNames.Length;
 					raceUIs[2].text = "Players: " + countn;
 
 					// Rebuilds the list only when its line count differs: each entry ends in "\n",
 					// so n entries split into n+1 pieces.
 					if (raceUIs [3].text.Split ('\n').Length != (countn + 1)) {
 						raceUIs [3].text = string.Empty;
-						for (int i = 0; i < str1.Length; i++)
-							raceUIs[3].text += str1 [i] + "\n";
-						for (int i = 0; i < str2.Length; i++)
-							raceUIs[3].text += str2 [i] + " (spectator)\n";
+						for (int i = 0; i < playerNames.Length; i++)
+							raceUIs[3].text += playerNames [i] + "\n";
+						for (int i = 0; i < spectatorNames.Length; i++)
+							raceUIs[3].text += spectatorNames [i] + " (spectator)\n";
 					}
 
 					// With both lists empty the timer is not reset, so the counter keeps
@@ -201,12 +201,12 @@ public class raceController : Photon.MonoBehaviour
 					if (raceUIs [0] != null){
                          // Final 5 seconds with at least two players: the UI drops its label and
                          // RaceReady freezes and resets the local player.
-                         bool rist = maxtime - racetimer2 < 5 && PhotonNetwork.playerList.Length > 1;   
+                         bool lastSeconds = maxtime - racetimer2 < 5 && PhotonNetwork.playerList.Length > 1;   
 
-						RaceReady (rist);
+						RaceReady (lastSeconds);
 					// Shows "START" only in the last 0.2 s; otherwise the remaining seconds are
 					// rounded up, e.g. 3.4 shows 4.
-					raceUIs [0].text =  ( rist ? string.Empty : "Race starts in: " ) + ((maxtime - racetimer2 < 0.2 && rist) ? "START" : System.Math.Ceiling (maxtime - racetimer2).ToString ());
+					raceUIs [0].text =  ( lastSeconds ? string.Empty : "Race starts in: " ) + ((maxtime - racetimer2 < 0.2 && lastSeconds) ? "START" : System.Math.Ceiling (maxtime - racetimer2).ToString ());
                     }
 
 
@@ -275,7 +275,7 @@ public class raceController : Photon.MonoBehaviour
 				gm.playerLocal.transform.position = gm.playerStartPos;
 				gm.playerLocal.transform.rotation = gm.playerStartRot;
 			}
-			Sising (1);
+			SetRaceLayout (1);
 			//nolive
 			if (Time.timeScale > 0) {
 				// Freezes all physics during the last seconds; the else branch and RaceBegin's
@@ -288,12 +288,12 @@ public class raceController : Photon.MonoBehaviour
 			}	
 			// Shows the message layout (0) while raceUIs[1] is visible, otherwise the compact one
 			// (2).
-			Sising (raceUIs[1].gameObject.activeInHierarchy?0:2);
+			SetRaceLayout (raceUIs[1].gameObject.activeInHierarchy?0:2);
 
 		}
 	}
 
-	 void Sising(int type)
+	 void SetRaceLayout(int type)
 	{
 
 			// Expects raceUIs[0] two levels below the container whose children are the layout
@@ -324,7 +324,7 @@ public class raceController : Photon.MonoBehaviour
 		raceUIs [1].transform.parent.gameObject.SetActive (false);
 		raceUIs [4].gameObject.SetActive (false);
 
-        Sising (2);
+        SetRaceLayout (2);
 
 		gm.gameRestart ();
 	}
